@@ -1,0 +1,5 @@
+public struct StageTheme
+{
+    public int THEME_ID { get; set; }
+    public int TOTAL_NUMBER { get; set; }
+}
