@@ -25,12 +25,18 @@ public static class GhulScene
         return animation;
     }
 
+    // A UI toolkit sprite sheet.
+    static UIToolkit Sheet(string name) { return Make(name).AddComponent<UIToolkit>(); }
+
     // Starts a new scene with every object of the game; it wakes on the first frame.
     public static void Build()
     {
         Host.NewScene();
         Make("GhulResourcesManager").AddComponent<GhulResourcesManager>();
         Make("PlayerPrefsManager").AddComponent<PlayerPrefsManager>();
+
+        Make("UIDictionary").AddComponent<UIDictionary>();
+        UIToolkit gameplaySheet = Sheet("Gameplay"), menusSheet = Sheet("Menus"), textSheet = Sheet("Text"), moreGamesSheet = Sheet("MoreGameSheet");
 
         var sound = Make("SFXBGMManager").AddComponent<SFXBGMManager>();
         foreach (var child in new[] { "BGM", "SFX_Player", "SFX_Heartbeat", "SFX_Demon", "SFX_CreepyAtmosphere", "SFX_Celest", "SFX_Meed", "SFX_PowerUp" })
@@ -73,5 +79,19 @@ public static class GhulScene
         demon.T2.position = new Vector3(0, 10, 100);
         demon.transform.position = demon.T1.position;
         demon.ENABLE = true;
+
+        var mainCamera = Make("Main Camera");
+        mainCamera.tag = "MainCamera";
+        mainCamera.AddComponent<Camera>();
+
+        Make("HUDFPS").AddComponent<HUDFPS>().TextSheetManager = textSheet;
+        var moreGames = Make("MoreGamesManager").AddComponent<MoreGamesManager>();
+        moreGames.MoreGameSheet_SheetManager = moreGamesSheet;
+        moreGames.TextSheetManager = textSheet;
+        moreGames.Menus_SheetManager = menusSheet;
+        Make("MainMenuCameraManager").AddComponent<MainMenuCameraManager>().MainCamera = mainCamera;
+        Make("PowerUpManager").AddComponent<PowerUpManager>();
+        Make("DecorationManager").AddComponent<DecorationManager>();
+        Make("CoinManager").AddComponent<CoinManager>();
     }
 }

@@ -64,6 +64,7 @@ namespace UnityEngine
                 if (r is IEnumerator e && m.ReturnType == typeof(IEnumerator)) b.StartCoroutine(e, name);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            catch (ArgumentException e) { Debug.LogException(e); }
             return true;
         }
 

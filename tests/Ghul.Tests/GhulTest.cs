@@ -1,7 +1,9 @@
 // What every test starts from: its own PlayerPrefs file, the log captured, and the example's scene.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public abstract class GhulTest : IDisposable
@@ -25,6 +27,19 @@ public abstract class GhulTest : IDisposable
     }
 
     protected static void Frames(int n) { Host.RunFrames(n); }
+
+    // A sprite or text on the screen now.
+    protected static UIObject OnScreen(string what)
+    {
+        return UIToolkit.Visible().First(o => o is UISprite s ? s.filename == what : o is UITextInstance t && t.text == what);
+    }
+
+    // A finger taps the middle of a sprite or text, as the program's `tap` does.
+    protected static void Tap(UIObject o)
+    {
+        var r = o.screenRect;
+        Program.Run(new[] { "tap", (r.x + r.width / 2).ToString(CultureInfo.InvariantCulture), (r.y + r.height / 2).ToString(CultureInfo.InvariantCulture) });
+    }
 
     public void Dispose()
     {
