@@ -34,9 +34,14 @@ public static class GhulScene
         Host.NewScene();
         Make("GhulResourcesManager").AddComponent<GhulResourcesManager>();
         Make("PlayerPrefsManager").AddComponent<PlayerPrefsManager>();
+        var gameplay = Make("GameplayManager").AddComponent<GameplayManager>();
 
         Make("UIDictionary").AddComponent<UIDictionary>();
         UIToolkit gameplaySheet = Sheet("Gameplay"), menusSheet = Sheet("Menus"), textSheet = Sheet("Text"), moreGamesSheet = Sheet("MoreGameSheet");
+        UIToolkit missionsSheet = Sheet("Missions"), offersSheet = Sheet("Offers"), emptyFrameSheet = Sheet("Empty_Frame");
+        gameplay.Menus_SheetManager = menusSheet;
+        gameplay.Gameplay_SheetManager = gameplaySheet;
+        gameplay.TextSheetManager = textSheet;
 
         var sound = Make("SFXBGMManager").AddComponent<SFXBGMManager>();
         foreach (var child in new[] { "BGM", "SFX_Player", "SFX_Heartbeat", "SFX_Demon", "SFX_CreepyAtmosphere", "SFX_Celest", "SFX_Meed", "SFX_PowerUp" })
@@ -93,5 +98,82 @@ public static class GhulScene
         Make("PowerUpManager").AddComponent<PowerUpManager>();
         Make("DecorationManager").AddComponent<DecorationManager>();
         Make("CoinManager").AddComponent<CoinManager>();
+
+        var wallet = Make("VirtualCurrencyManager").AddComponent<VirtualCurrencyManager>();
+        wallet.Offers_SheetManager = offersSheet;
+        wallet.Menus_SheetManager = menusSheet;
+        wallet.Empty_Frame_SheetManager = emptyFrameSheet;
+        wallet.TextSheetManager = textSheet;
+        var trophies = Make("TrophiesManager").AddComponent<TrophiesManager>();
+        trophies.Menus_SheetManager = menusSheet;
+        trophies.Missions_SheetManager = missionsSheet;
+        trophies.Empty_Frame_SheetManager = emptyFrameSheet;
+        trophies.TextSheetManager = textSheet;
+        var shop = Make("ShopManager").AddComponent<ShopManager>();
+        shop.Gameplay_SheetManager = gameplaySheet;
+        shop.TextSheetManager = textSheet;
+        Make("InAppPurchasesManager").AddComponent<InAppPurchasesManager>();
+
+        var info = Make("InfoCameraManger").AddComponent<InfoCameraManger>();
+        info.Menus_SheetManager = menusSheet;
+        info.TextSheetManager = textSheet;
+        info.BackGroundCamera = Make("InfoBackGroundCamera");
+        info.BackGroundCamera.AddComponent<Camera>();
+        info.BGRenderer = Make("InfoBGPlane", info.BackGroundCamera.transform).AddComponent<Renderer>();
+        info.MovingLight1 = Make("MovingLight1", info.BackGroundCamera.transform).transform;
+        info.MovingLight2 = Make("MovingLight2", info.BackGroundCamera.transform).transform;
+        Make("OtherInputManager").AddComponent<OtherInputManager>().TextSheetManager = textSheet;
+        Make("ControlManager").AddComponent<ControlManager>().Gameplay_SheetManager = gameplaySheet;
+        Make("JoystickManager").AddComponent<JoystickManager>().Gameplay_SheetManager = gameplaySheet;
+        Make("TiltManager").AddComponent<TiltManager>();
+
+        foreach (var effect in new[] { typeof(GrayscaleEffect), typeof(ScreenOverlay), typeof(TwirlEffect), typeof(MotionBlur), typeof(NoiseEffect) })
+            mainCamera.AddComponent(effect);
+        var cameras = Make("CameraManager").AddComponent<CameraManager>();
+        cameras.CameraTransform = mainCamera.transform;
+        cameras.CameraHome = Make("CameraHome").transform;
+        cameras.CityCamera = Make("CityCamera");
+        cameras.CityCamera.AddComponent<Camera>();
+        var animationCamera = Make("AnimationCamera");
+        animationCamera.AddComponent<Camera>();
+        animationCamera.AddComponent<ScreenOverlay>();
+        Make("AnimationCameraManager").AddComponent<AnimationCameraManager>().CameraTransform = animationCamera.transform;
+
+        Make("StageManager").AddComponent<StageManager>();
+        Make("SinglePieceManager").AddComponent<SinglePieceManager>().BackOutOfRangeTransform = Make("SingleBackOutOfRange").transform;
+        Make("DoublePieceManager").AddComponent<DoublePieceManager>().BackOutOfRangeTransform = Make("DoubleBackOutOfRange").transform;
+        Make("BuidlingPieceManager").AddComponent<BuidlingPieceManager>().BackOutOfRangeTransform = Make("BuildingBackOutOfRange").transform;
+        Make("DoorManager").AddComponent<DoorManager>();
+        Make("ObstacleManager").AddComponent<ObstacleManager>();
+        Make("DemonManager").AddComponent<DemonManager>();
+
+        BuildPlayer(gameplaySheet, menusSheet, textSheet);
+    }
+
+    // The rider on the motorship: its weapons, magnet and the parts Player looks up.
+    static void BuildPlayer(UIToolkit gameplaySheet, UIToolkit menusSheet, UIToolkit textSheet)
+    {
+        var go = Make("Player");
+        go.tag = "Player";
+        go.AddComponent<CharacterController>();
+        foreach (var weapon in new[] { "MainWeapon", "SuperBlastWeapon", "DemonWingsWeapon", "DoubleGiantGunsWeapon", "PlazmaBurstGunsWeapon", "Rocket01Weapon" })
+            Make(weapon, go.transform).AddComponent<Weapon>();
+        Make("Magnet", go.transform).AddComponent<MagnetTrigger>();
+        Make("LookAtTarget", go.transform).transform.localPosition = new Vector3(0, 0, 20);
+        var jett = Make("Jett", Make("Body", go.transform).transform);
+        Animated(jett, "Ride", 1f, "RideJump", 1f);
+        var player = go.AddComponent<Player>();
+        player.Gameplay_SheetManager = gameplaySheet;
+        player.Menus_SheetManager = menusSheet;
+        player.TextSheetManager = textSheet;
+        player.MotorshipTransparantMaterial = new Material(Shader.Find("Transparent/Diffuse")) { name = "MotorshipTransparant" };
+        player.Motorship_VisualEffect_Material = new Material(Shader.Find("Self-Illumin/Diffuse")) { name = "Motorship_VisualEffect" };
+        player.JettTransparantMaterial = new Material(Shader.Find("Transparent/Diffuse")) { name = "JettTransparant" };
+        player.Jett_VisualEffect_Material = new Material(Shader.Find("Self-Illumin/Diffuse")) { name = "Jett_VisualEffect" };
+        player.Ragdoll = (GameObject)Resources.Load("_Player/Ragdoll");
+        player.RagdollExplosion_Normal = (GameObject)Resources.Load("_Player/RagdollExplosion_Normal");
+        player.RagdollExplosion_DeathGun = (GameObject)Resources.Load("_Player/RagdollExplosion_DeathGun");
+        player.RagdollExplosion_PlazmaBurst = (GameObject)Resources.Load("_Player/RagdollExplosion_PlazmaBurst");
+        player.RagdollExplosion_DemonWings = (GameObject)Resources.Load("_Player/RagdollExplosion_DemonWings");
     }
 }

@@ -136,8 +136,14 @@ public class GameplayManager : MonoBehaviour
 		// Menus: the wallets first (GameplayManager shows their values), then the trophies, the shop, more games
 		VirtualCurrencyManager.Instance.Initialization();
 		TrophiesManager.Instance.Initialization();
+		TrophiesManager.Instance.DisplayTrophiesUI(false);		// it builds them shown
 		ShopManager.Instance.Initialization();
 		MoreGamesManager.Instance.Initialization();
+
+		// GameplayManager's screens: after the other menus' sprites, so that its buttons lie above them
+		BuildScreens();
+		_isInitialized = true;
+
 		MainMenuCameraManager.Instance.Initialization();
 
 		// Cameras: CameraManager's outside scene brings the CityManager
@@ -159,17 +165,13 @@ public class GameplayManager : MonoBehaviour
 		DoublePieceManager.Instance.Initialization();
 		BuidlingPieceManager.Instance.Initialization();
 
-		// The player looks up the main camera: the game camera must be the enabled one
+		// The player looks up the main camera: the game camera must be the enabled one. It waits, put away, for Play.
 		AnimationCameraManager.Instance.EnableCamera(false);
 		CameraManager.Instance.EnableCamera(true);
 		Player.Instance.InitializePlayer();
 		Player.Instance.DisablePlayer();
 
 		controlStr = ControlManager.Instance.SELECTED_CONTROL == (int)Controller.Joystick ? "Joystick" : "Tilt";
-
-		// Last, so that its buttons lie above the other managers' sprites
-		BuildScreens();
-		_isInitialized = true;
 	}
 
 	// Sound, music and voice are on until the player turns them off.
@@ -202,13 +204,16 @@ public class GameplayManager : MonoBehaviour
 		MAIN_GAME_STATE = MainGameState.MainMenu;
 		SUB_GAME_STATE = SubGameState.None;
 
-		CameraManager.Instance.EnableCamera(false);
-		AnimationCameraManager.Instance.EnableCamera(false);
+		{
+			CameraManager.Instance.EnableCamera(false);
+			AnimationCameraManager.Instance.EnableCamera(false);
+		}
 		MainMenuCameraManager.Instance.EnableMainMenuCamera(true);
 		MMBGManager.Instance.EnableMMBG(true);
-
-		SFXBGMManager.Instance.PlayGameplayBGM(false);
-		SFXBGMManager.Instance.PlayMainMenuBGM(true);
+		{
+			SFXBGMManager.Instance.PlayGameplayBGM(false);
+			SFXBGMManager.Instance.PlayMainMenuBGM(true);
+		}
 
 		DisplayMainMenuUI(true);
 	}
@@ -316,21 +321,9 @@ public class GameplayManager : MonoBehaviour
 
 	void RaisePauseGameChanged(bool paused)
 	{
-		PauseGameChanged handlers = onPauseGameChanged;
-		if(handlers == null)
+		if(onPauseGameChanged != null)
 		{
-			return;
-		}
-		foreach(PauseGameChanged handler in handlers.GetInvocationList())
-		{
-			try
-			{
-				handler(paused);
-			}
-			catch(System.Exception e)
-			{
-				Debug.LogException(e);
-			}
+			onPauseGameChanged(paused);
 		}
 	}
 
@@ -673,7 +666,7 @@ public class GameplayManager : MonoBehaviour
 		};
 		CurrencyUI.Add(meedsBtn);
 
-		_meedsValueTxt = text.addTextInstance(AddComma(VirtualCurrencyManager.Instance.MEEDS_VALUE), 0f, 0f, _fontScale * 0.9f);
+		_meedsValueTxt = text.addTextInstance("0", 0f, 0f, _fontScale * 0.9f);
 		_meedsValueTxt.positionFromCenter(MEEDS_BTN_TOP_OFFSET, 0.4f);
 		CurrencyTextUI.Add(_meedsValueTxt);
 
@@ -686,7 +679,7 @@ public class GameplayManager : MonoBehaviour
 		};
 		CurrencyUI.Add(celestsBtn);
 
-		_celestsValueTxt = text.addTextInstance(AddComma(VirtualCurrencyManager.Instance.CELESTS_VALUE), 0f, 0f, _fontScale * 0.9f);
+		_celestsValueTxt = text.addTextInstance("0", 0f, 0f, _fontScale * 0.9f);
 		_celestsValueTxt.positionFromCenter(CELESTS_BTN_TOP_OFFSET, 0.4f);
 		CurrencyTextUI.Add(_celestsValueTxt);
 

@@ -142,7 +142,7 @@ public class ObstacleCollision : MonoBehaviour
 
     private void BlowUpPureSolid()
     {
-        if (StageManager.Instance.CURRENT_CATEGORY == StageCategory.METRO)
+        if (StageManager.Instance.CURRENT_CATEGORY == StageManager.StageCategories.Single)
         {
             _fragileGO = ObstacleManager.Instance.FetchSingleSpecialObstacle(_myTransform);
         }
@@ -169,7 +169,7 @@ public class ObstacleCollision : MonoBehaviour
 		Player.Instance.ApplyReverseForce(ReverseStrength * 0.1f);
         Player.Instance.CollidedWithScattered(Damage); 
 		
-		if (StageManager.Instance.CURRENT_CATEGORY == StageCategory.METRO)
+		if (StageManager.Instance.CURRENT_CATEGORY == StageManager.StageCategories.Single)
 		{
 			ObstacleManager.Instance.FetchSingleObstacleRag(_myTransform);
 		}
@@ -189,7 +189,7 @@ public class ObstacleCollision : MonoBehaviour
 		
 		this.gameObject.SetActiveRecursively(false);
 		
-		if (StageManager.Instance.CURRENT_CATEGORY == StageCategory.METRO)
+		if (StageManager.Instance.CURRENT_CATEGORY == StageManager.StageCategories.Single)
 		{
 			ObstacleManager.Instance.FetchSingleObstacleRag(_myTransform);
 		}
