@@ -168,7 +168,7 @@ public class AnimationCameraManager : MonoBehaviour
 		SetGeneralEffect();
 	}	
 	
-	public void MoveAndLookAtTarge(Vector3 targePos, Vector2 lookAt)
+	public void MoveAndLookAtTarge(Vector3 targePos, Vector3 lookAt)
 	{
 		_rotateCamera = true;
 		_isMovingAndLookinAtTarget = true;

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The game's jobs through the example's scene, from the start to the main menu and its screens.
+public class MenuTests : GhulTest
+{
+    // Runs the start: logos, every manager's initialization, the main menu.
+    protected void ReachMainMenu()
+    {
+        StartGame();
+        Frames(400);
+        Assert.Empty(Debug.Errors);
+    }
+
+    protected static bool Shows(string what) { return UIToolkit.Visible().Any(o => o is UISprite s ? s.filename == what : o is UITextInstance t && t.text == what); }
+
+    [Fact]
+    public void TheLogosShowInOrderThenTheMainMenu()
+    {
+        StartGame();
+        var logos = new List<string>();
+        for (int i = 0; i < 400; i++)
+        {
+            var logo = Host.DescribeScreen().Split('\n').FirstOrDefault(l => l.StartsWith("gui texture"));
+            if (logo != null && (logos.Count == 0 || logos[logos.Count - 1] != logo)) logos.Add(logo);
+            Frames(1);
+        }
+        Assert.Equal(new[] { "SYTERIO", "DS", "GHUL 1", "GHUL 1 BW" }, logos.Select(l => l.Substring(12, l.IndexOf(" at ") - 12)));
+        Assert.True(Shows("Play") && Shows("Missions") && Shows("Options"));
+        Assert.Equal("MainMenuCamera", Camera.main.name);
+        Assert.Equal(GameplayManager.MainGameState.MainMenu, GameplayManager.Instance.MAIN_GAME_STATE);
+    }
+
+    [Fact]
+    public void APurchaseIsAnsweredUnpaidUnlessTheStoreSaysPaid()
+    {
+        ReachMainMenu();
+        Tap(OnScreen(UIDictionary.Instance._meedsBtnNormal));
+        Tap(OnScreen("$0.99"));
+        Frames(2);
+        Assert.True(Shows("Purchasing process failed...\n\nPlease try again later."));
+        Assert.Equal(0, VirtualCurrencyManager.Instance.MEEDS_VALUE);
+
+        InAppPurchasesManager.Instance.StoreAnswersPaid(0);
+        Assert.Equal(200, VirtualCurrencyManager.Instance.MEEDS_VALUE);
+        Assert.True(Shows("Thank you for purchasing\n\nColades of Meeds"));
+    }
+
+    [Fact]
+    public void ACelestOfferWithoutEnoughMeedsOffersToBuyMeeds()
+    {
+        ReachMainMenu();
+        Tap(OnScreen(UIDictionary.Instance._celestsBtnNormal));
+        Tap(UIToolkit.Visible().OfType<UIButton>().First(b => b.filename == UIDictionary.Instance._buttonBGStr && b.screenRect.y < 100));
+        Assert.True(Shows("Not Enough Meeds"));
+        Tap(OnScreen("Buy Meeds"));
+        Assert.Equal(GameplayManager.SubGameState.BuyMeeds, GameplayManager.Instance.SUB_GAME_STATE);
+        Assert.True(Shows("Colades of Meeds"));
+    }
+
+    [Fact]
+    public void ATrophyIsCompletedByItsReportAndKept()
+    {
+        ReachMainMenu();
+        var soldierTrophy = TrophiesManager.Instance.ListOfTrophies[0];
+        Assert.Equal(0, soldierTrophy.Status);
+        GameplayManager.Instance.ReportHuntedSoldier(0);
+        Assert.Equal(1, soldierTrophy.Status);
+        PlayerPrefs.Path = PrefsFile; // read again from the file
+        Assert.Equal(1, PlayerPrefs.GetInt("trophie1000Status"));
+    }
+
+    [Fact]
+    public void OptionsSwitchTheSoundAndTheController()
+    {
+        ReachMainMenu();
+        Tap(OnScreen("Options"));
+        Tap(OnScreen("Sound: On"));
+        Assert.True(Shows("Sound: Off"));
+        Assert.Equal(0f, AudioListener.volume);
+        Tap(OnScreen("Controller: Tilt"));
+        Assert.True(Shows("Controller: Joystick"));
+        Assert.Equal("Joystick", GameplayManager.Instance.controlStr);
+        Tap(OnScreen("Back"));
+        Assert.True(Shows("Play"));
+    }
+
+    [Fact]
+    public void AWalletRefusesToGoBelowZeroOrToRewardNothing()
+    {
+        var wallet = new VirtualCurrency("Meeds", 0);
+        Assert.False(wallet.Reward(0));
+        Assert.True(wallet.Reward(30));
+        Assert.False(wallet.Spend(31));
+        Assert.True(wallet.Spend(30));
+        Assert.Equal(0, wallet.VALUE);
+    }
+
+    [Fact]
+    public void HelpersFormatNumbersAndColours()
+    {
+        ReachMainMenu();
+        Assert.Equal("1,234,567", GameplayManager.Instance.AddComma(1234567));
+        Assert.Equal("999", GameplayManager.Instance.AddComma(999));
+        Assert.Equal(new Color(1f, 128 / 255f, 0f), GameplayManager.Instance.HexToRGB(0xFF8000));
+    }
+}
