@@ -79,6 +79,7 @@ namespace UnityEngine
                 case "pos": go.transform.localPosition = (Vector3)Parse(typeof(Vector3), value, root); return;
                 case "rot": go.transform.localRotation = Quaternion.Euler((Vector3)Parse(typeof(Vector3), value, root)); return;
                 case "scale": go.transform.localScale = (Vector3)Parse(typeof(Vector3), value, root); return;
+                case "clips": foreach (var clip in value.Split(',')) { var nl = clip.Split(':'); go.GetComponent<Animation>().AddClip(new AnimationClip(nl[0], float.Parse(nl[1], CultureInfo.InvariantCulture)), nl[0]); } return;
             }
             int dot = key.IndexOf('.');
             var type = FindType(dot < 0 ? key : key.Substring(0, dot));
@@ -101,7 +102,7 @@ namespace UnityEngine
         }
 
         // A value of the prefab data: a number, word, enum member, x,y,z; @child/path for a part of this prefab;
-        // res:path for another Resources asset; a,b,c for an array.
+        // res:path for another Resources asset; a,b,c for an array; a word for an AudioClip names a blank clip.
         static object Parse(Type t, string v, GameObject root)
         {
             var inv = CultureInfo.InvariantCulture;
@@ -111,6 +112,7 @@ namespace UnityEngine
                 var go = v.StartsWith("@") ? root.transform.Find(v.Substring(1)).gameObject : (GameObject)Load(v.Substring(4));
                 return t == typeof(GameObject) ? go : (object)go.GetComponent(t);
             }
+            if (t == typeof(AudioClip)) return new AudioClip(v, 0f);
             if (t == typeof(Vector3)) { var f = v.Split(',').Select(x => float.Parse(x, inv)).ToArray(); return new Vector3(f[0], f[1], f[2]); }
             if (t.IsEnum) return Enum.Parse(t, v);
             if (t == typeof(string)) return v;

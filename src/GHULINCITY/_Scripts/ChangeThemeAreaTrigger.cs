@@ -1,8 +1,8 @@
 using UnityEngine;
 
 // On a door's child: when the player goes through, the track changes its theme or moves between the single lane and
-// the double or building section. DoorManager sets MyType (and, for ChangeTheme, the saved piece place) when it
-// fetches the door.
+// the double or building section, whose next piece comes beyond the door. DoorManager sets MyType (and, for
+// ChangeTheme, the saved piece place) when it fetches the door.
 public class ChangeThemeAreaTrigger : MonoBehaviour
 {
 	public enum DoorFunc
@@ -38,11 +38,13 @@ public class ChangeThemeAreaTrigger : MonoBehaviour
 				{
 					SinglePieceManager.Instance.ConnectSingleToDouble();
 					StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Double;
+					DoublePieceManager.Instance.NextDoublePiece(1, 0);
 				}
 				else if(StageManager.Instance.CURRENT_CATEGORY == StageManager.StageCategories.Double)
 				{
 					DoublePieceManager.Instance.ConnectDoubleToSingle();
 					StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Single;
+					SinglePieceManager.Instance.NextPiece(1, 0);
 				}
 				break;
 
@@ -51,11 +53,13 @@ public class ChangeThemeAreaTrigger : MonoBehaviour
 				{
 					SinglePieceManager.Instance.ConnectSingleToBuilding();
 					StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Building;
+					BuidlingPieceManager.Instance.NextBuildingPiece(1);
 				}
 				else if(StageManager.Instance.CURRENT_CATEGORY == StageManager.StageCategories.Building)
 				{
 					BuidlingPieceManager.Instance.ConnectBuildingToSingle();
 					StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Single;
+					SinglePieceManager.Instance.NextPiece(1, 0);
 				}
 				break;
 		}
