@@ -6,16 +6,6 @@ using Xunit;
 // The game's jobs through the example's scene, from the start to the main menu and its screens.
 public class MenuTests : GhulTest
 {
-    // Runs the start: logos, every manager's initialization, the main menu.
-    protected void ReachMainMenu()
-    {
-        StartGame();
-        Frames(400);
-        Assert.Empty(Debug.Errors);
-    }
-
-    protected static bool Shows(string what) { return UIToolkit.Visible().Any(o => o is UISprite s ? s.filename == what : o is UITextInstance t && t.text == what); }
-
     [Fact]
     public void TheLogosShowInOrderThenTheMainMenu()
     {

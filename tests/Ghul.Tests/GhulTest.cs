@@ -28,6 +28,16 @@ public abstract class GhulTest : IDisposable
 
     protected static void Frames(int n) { Host.RunFrames(n); }
 
+    // Runs the start: logos, every manager's initialization, the main menu.
+    protected void ReachMainMenu()
+    {
+        StartGame();
+        Frames(400);
+        Xunit.Assert.Empty(Debug.Errors);
+    }
+
+    protected static bool Shows(string what) { return UIToolkit.Visible().Any(o => o is UISprite s ? s.filename == what : o is UITextInstance t && t.text == what); }
+
     // A sprite or text on the screen now.
     protected static UIObject OnScreen(string what)
     {

@@ -1,0 +1,207 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// A run on the track, started with Play as a returning player would (the first run's tutorial seen).
+public class RunTests : GhulTest
+{
+    static GameplayManager Game { get { return GameplayManager.Instance; } }
+    static Transform Rider { get { return Player.Instance.MY_TRANSFORM; } }
+    static int Health() { return UIToolkit.Visible().Count(o => o is UISprite s && s.filename == UIDictionary.Instance._healthDotStr); }
+
+    void Play(int seed = 7)
+    {
+        PlayerPrefs.SetInt("DisplayJetEngineBarNotification", 1);
+        PlayerPrefs.SetInt("IsFirstStageToPlay", 1);
+        UnityEngine.Random.seed = seed;
+        ReachMainMenu();
+        Tap(OnScreen("Play"));
+        Assert.Equal(GameplayManager.MainGameState.RunGame, Game.MAIN_GAME_STATE);
+    }
+
+    // Rides until the condition holds, at most the given frames.
+    static bool RideUntil(System.Func<bool> condition, int frames)
+    {
+        for (int i = 0; i < frames && !condition(); i++) Frames(1);
+        return condition();
+    }
+
+    [Fact]
+    public void PlayStartsARunThatPauseStopsForEverySubscriberAndMainMenuEnds()
+    {
+        Play();
+        Assert.True(Player.Instance.IS_ALIVE);
+        Assert.Equal("Main Camera", Camera.main.name);
+        float z = Rider.position.z;
+        Frames(120);
+        Assert.True(Rider.position.z > z + 10f);
+
+        Tap(OnScreen("Pause"));
+        Assert.Equal(GameplayManager.MainGameState.PauseGame, Game.MAIN_GAME_STATE);
+        Assert.False(Player.Instance.ENABLED);
+        Assert.False(CameraManager.Instance.ENABLED);
+        var at = Rider.position;
+        Frames(60);
+        Assert.Equal(at, Rider.position);
+
+        Tap(OnScreen("Resume"));
+        Assert.True(Player.Instance.ENABLED && CameraManager.Instance.ENABLED);
+        Tap(OnScreen("Pause"));
+        Tap(OnScreen("Main Menu"));
+        Assert.Equal(GameplayManager.MainGameState.MainMenu, Game.MAIN_GAME_STATE);
+        Assert.True(Shows("Play"));
+        Assert.False(Player.Instance.gameObject.activeSelf);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void CoinsTouchedAreCollected()
+    {
+        Play();
+        var celest = CoinManager.Instance.GetCoinRecyclers()[0].NEXT_FREE;
+        celest.transform.position = Rider.position;
+        Assert.Equal("player touched 0(Clone)", Program.Trigger("Coin"));
+        Assert.Equal(1, Game.GetCollectedCelests());
+        Assert.False(celest.activeSelf);
+
+        var meed = CoinManager.Instance.GetCoinRecyclers()[1].NEXT_FREE;
+        meed.transform.position = Rider.position;
+        Program.Trigger("Coin");
+        Assert.Equal(1, VirtualCurrencyManager.Instance.MEEDS_VALUE);
+    }
+
+    [Fact]
+    public void HittingAnObstacleLowersHealthAndDeathBanksTheCelestsAndOffersARevive()
+    {
+        Play();
+        Game.ResetCollectedCelests(3);
+        Assert.True(RideUntil(() => !Player.Instance.IS_REVIVINING && Host.FindWithTag("Obstacle").Length > 0, 1200));
+        Frames(2);
+        int health = Health();
+        Program.Trigger("Obstacle");
+        Assert.True(Health() < health);
+
+        Player.Instance.PlayerIsDead();
+        Frames(300);
+        Assert.Equal(GameplayManager.MainGameState.ReviveGame, Game.MAIN_GAME_STATE);
+        Assert.Equal(3, VirtualCurrencyManager.Instance.CELESTS_VALUE);
+        Tap(OnScreen("Revive"));
+        Assert.Equal(GameplayManager.MainGameState.RunGame, Game.MAIN_GAME_STATE);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void ADemonShotDeadIsReported()
+    {
+        Play();
+        Assert.True(RideUntil(() => DemonManager.Instance.GetDemonsList().Count > 0, 3000));
+        Frames(2);
+        var demon = DemonManager.Instance.GetDemonsList()[0];
+        var sensor = demon.transform.Find("B").gameObject;
+        var weapon = Rider.Find("MainWeapon").GetComponent<Weapon>();
+        for (int shots = 0; demon.activeSelf && shots < 500; shots++)
+        {
+            var flying = Object.FindObjectsOfType(typeof(WeaponBullet)).Cast<WeaponBullet>().ToList();
+            weapon.Launch();
+            var bullet = Object.FindObjectsOfType(typeof(WeaponBullet)).Cast<WeaponBullet>().First(b => !flying.Contains(b));
+            Host.SendTrigger(bullet.gameObject, sensor);
+        }
+        Assert.False(demon.activeSelf);
+        Assert.Equal(1, Game.RUN_HUNTED_DEMONS);
+        Assert.True(Shows("Demons 1"));
+    }
+
+    [Fact]
+    public void AQuickOfferIsBoughtWithEnoughCelestsAndPreOrderedWithout()
+    {
+        Play();
+        ShopManager.Instance.ShowQuickWeaponOfferLevel1();
+        Tap(UIToolkit.Visible().OfType<UIButton>().First(b => b.filename == UIDictionary.Instance._offerBtnNStr));
+        Assert.True(Shows("Not Enough Celests"));
+        Assert.Equal(GameplayManager.MainGameState.PauseGame, Game.MAIN_GAME_STATE);
+
+        VirtualCurrencyManager.Instance.RewardCelests(1000);
+        Tap(OnScreen("Back"));
+        Tap(OnScreen("Resume"));
+        Assert.True(Player.Instance.IS_SUPER_BLAST || Player.Instance.IS_DOUBLE_GIANT_GUNS);
+        int left = VirtualCurrencyManager.Instance.CELESTS_VALUE;
+        Assert.True(left < 1000);
+
+        ShopManager.Instance.ShowQuickWeaponOfferLevel1();
+        var offer = UIToolkit.Visible().OfType<UIButton>().FirstOrDefault(b => b.filename == UIDictionary.Instance._offerBtnNStr);
+        Assert.NotNull(offer);
+        Tap(offer);
+        Assert.True(VirtualCurrencyManager.Instance.CELESTS_VALUE < left);
+        Assert.Equal(GameplayManager.MainGameState.RunGame, Game.MAIN_GAME_STATE);
+    }
+
+    [Fact]
+    public void TheTrackGrowsAheadAndIsFreedBehindAsThePlayerRides()
+    {
+        Play();
+        var start = SinglePieceManager.Instance.GetSinglePieceList().Select(p => p.transform.position.z).ToList();
+        Frames(480);
+        var now = SinglePieceManager.Instance.GetSinglePieceList().Select(p => p.transform.position.z).ToList();
+        Assert.True(now.Max() > start.Max() + 100f);
+        Assert.True(now.Min() > start.Min() + 100f);
+        Assert.True(now.Max() > Rider.position.z + 100f);
+        Assert.Empty(Debug.Errors);
+    }
+
+    static bool Turned(float from) { return Mathf.Abs(Mathf.DeltaAngle(Rider.eulerAngles.y, from)) > 45f; }
+
+    [Fact]
+    public void ATurnPieceTurnsThePlayerAndTheTrack()
+    {
+        Play(31);
+        Assert.True(RideUntil(() => Turned(0f), 900));
+        Frames(60);
+        float heading = Rider.eulerAngles.y;
+        Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(heading, 0f)), 85f, 95f);
+        var last = SinglePieceManager.Instance.GetLastSPI().MY_TRANSFORM;
+        Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(last.eulerAngles.y, heading)), 0f, 1f);
+        Assert.True(Vector3.Dot(last.position - Rider.position, Rider.forward) > 50f);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void AWindowPieceOpensTheOutsideViewAndTheNextTurnClosesIt()
+    {
+        Play(42);
+        Assert.True(RideUntil(() => CameraManager.Instance.IsOutsideCameraEnabled(), 900));
+        Assert.Contains(StageManager.Instance.GetNearestPiece(Rider.position).GetComponent<StagePieceInfo>().PIECE_ID, new[] { 8, 9 });
+        Assert.True(SinglePieceManager.Instance.IS_REVERSE_MONITORING_WINDOW);
+        Assert.True(CityManager.Instance.gameObject.activeInHierarchy);
+
+        float heading = Rider.eulerAngles.y;
+        Assert.True(RideUntil(() => !CameraManager.Instance.IsOutsideCameraEnabled(), 1200));
+        Assert.False(SinglePieceManager.Instance.IS_REVERSE_MONITORING_WINDOW);
+        Assert.True(RideUntil(() => Turned(heading), 120));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void APowerUpItemTouchedGivesItsPowerUp()
+    {
+        Play();
+        var item = PowerUpManager.Instance.GetPowerUpRecyclers()[1].NEXT_FREE;
+        item.transform.position = Rider.position;
+        Program.Trigger("PowerUp");
+        Assert.True(Player.Instance.IS_SUPER_BLAST);
+        Assert.False(item.activeSelf);
+        Assert.Same(PowerUpManager.Instance.GetPowerUpRecyclers()[1].NEXT_FREE, item);
+    }
+
+    [Fact]
+    public void TheAnimationCameraLooksAtTheGeneral()
+    {
+        Play();
+        var camera = AnimationCameraManager.Instance.CameraTransform;
+        camera.position = Vector3.zero;
+        var general = new Vector3(0f, 10f, 60f);
+        AnimationCameraManager.Instance.MoveAndLookAtTarge(new Vector3(0f, 3f, 3f), general);
+        Frames(600);
+        Assert.InRange(Vector3.Angle(camera.forward, general - camera.position), 0f, 2f);
+    }
+}
