@@ -1,9 +1,6 @@
 using UnityEngine;
 
-// On the player's and the demons' weapon children ("MainWeapon", "SuperBlastWeapon", "Rocket01Weapon", ...).
-// The owner sets it up (category, id, rates, impact, bullet prefab), then calls SetupBulletRecycler once and fires
-// with Launch (one bullet forward), LaunchDoubleGun (both barrels, no faster than FIRE_RATE) or LaunchRocket01 (a
-// guided rocket, one of AMOUNT).
+// On the player's and the demons' weapon children: the owner sets it up, calls SetupBulletRecycler, and fires it.
 public class Weapon : MonoBehaviour
 {
 	public enum WeaponCategory
@@ -22,277 +19,105 @@ public class Weapon : MonoBehaviour
 	public float BULLET_ROTATION_SPEED;
 	public GameObject BULLET_PREFAB;
 
-	private const int BULLETS_IN_POOL = 10;
-	private const float BARREL_OFFSET = 1f;			// each barrel of a double gun sits this far to the side
-	private const float ROCKET_SEARCH_RADIUS = 300f;
-
-	private ObjectRecycler _bulletRecycler;
-	private GameObject _recyclerPrefab;
-	private float _nextFireTime;
-	private Transform _myTransform;
-	private Player _ownerPlayer;
-	private bool _isOwnerChecked;
-
-	private Transform MY_TRANSFORM
-	{
-		get
-		{
-			if(_myTransform == null)
-				_myTransform = transform;
-			return _myTransform;
-		}
-	}
-
-	// The player this weapon is mounted on; null for a demon's weapon.
-	private Player OWNER_PLAYER
-	{
-		get
-		{
-			if(!_isOwnerChecked)
-			{
-				for(Transform t = MY_TRANSFORM; t != null; t = t.parent)
-				{
-					Player player = t.GetComponent<Player>();
-					if(player != null)
-					{
-						_ownerPlayer = player;
-						break;
-					}
-				}
-				_isOwnerChecked = true;
-			}
-			return _ownerPlayer;
-		}
-	}
+	ObjectRecycler _bulletRecycler;
+	float _nextFireTime;
 
 	public void SetupBulletRecycler()
 	{
-		if(BULLET_PREFAB == null)
-		{
-			Debug.Log("Weapon " + WEAPON_ID + " has no BULLET_PREFAB");
-			return;
-		}
-		if(_bulletRecycler != null && _recyclerPrefab == BULLET_PREFAB)
-			return;
-
-		_bulletRecycler = new ObjectRecycler(BULLET_PREFAB, BULLETS_IN_POOL);
-		_recyclerPrefab = BULLET_PREFAB;
+		_bulletRecycler = new ObjectRecycler(BULLET_PREFAB, 10);
 	}
 
-	// One bullet forward (the demons fire it at their own FIRE_RATE).
+	// One bullet forward.
 	public void Launch()
 	{
-		FireBullet(MY_TRANSFORM.position, MY_TRANSFORM.rotation, null);
+		Fire(transform.position, null);
 	}
 
-	// Both barrels; called every frame the fire button is held, so it keeps to FIRE_RATE.
+	// Both barrels; it is called every frame the fire button is held, so it keeps to FIRE_RATE.
 	public void LaunchDoubleGun()
 	{
 		if(Time.time < _nextFireTime)
 			return;
 		_nextFireTime = Time.time + FIRE_RATE;
 
-		Vector3 side = MY_TRANSFORM.right * BARREL_OFFSET;
-		FireBullet(MY_TRANSFORM.position - side, MY_TRANSFORM.rotation, null);
-		FireBullet(MY_TRANSFORM.position + side, MY_TRANSFORM.rotation, null);
+		Fire(transform.position - transform.right, null);
+		Fire(transform.position + transform.right, null);
 	}
 
-	// A rocket that turns toward the nearest demon; uses one of AMOUNT.
+	// A rocket that turns toward the nearest demon ahead; it uses one of AMOUNT.
 	public void LaunchRocket01()
 	{
-		if(Time.time < _nextFireTime)
+		if(Time.time < _nextFireTime || AMOUNT <= 0)
 			return;
-
-		if(AMOUNT <= 0)
-		{
-			OutOfAmmo();
-			return;
-		}
 		_nextFireTime = Time.time + FIRE_RATE;
 
-		AMOUNT--;
-		FireBullet(MY_TRANSFORM.position, MY_TRANSFORM.rotation, FindNearestEnemy());
-
-		if(AMOUNT <= 0)
-			OutOfAmmo();
-	}
-
-	private void OutOfAmmo()
-	{
-		AMOUNT = 0;
-		Player player = OWNER_PLAYER != null ? OWNER_PLAYER : Player.Instance;
-		if(player != null)
-			player.WeaponOutOfAmmo(WEAPON_ID);
-	}
-
-	private void FireBullet(Vector3 position, Quaternion rotation, Transform target)
-	{
-		if(_bulletRecycler == null)
-			SetupBulletRecycler();
-		if(_bulletRecycler == null)
-			return;
-
-		GameObject bulletGO = _bulletRecycler.NEXT_FREE;
-		Transform bulletTransform = bulletGO.transform;
-		bulletTransform.parent = null;
-		bulletTransform.position = position;
-		bulletTransform.rotation = rotation;
-
-		WeaponBullet bullet = bulletGO.GetComponent<WeaponBullet>();
-		if(bullet == null)
-			bullet = bulletGO.AddComponent<WeaponBullet>();
-
-		bullet.Fly(_bulletRecycler, BULLET_SPEED, IMPACT, BULLET_ROTATION_SPEED, target, OWNER_PLAYER != null);
-	}
-
-	// The nearest active "Enemy" in front of the weapon.
-	private Transform FindNearestEnemy()
-	{
-		Transform nearest = null;
-		float nearestDistance = float.MaxValue;
-		Vector3 position = MY_TRANSFORM.position;
-		Vector3 forward = MY_TRANSFORM.forward;
-
-		foreach(Collider col in Physics.OverlapSphere(position, ROCKET_SEARCH_RADIUS))
+		Transform target = null;
+		foreach(Collider enemy in Physics.OverlapSphere(transform.position, 300f))
 		{
-			if(col == null || col.tag != "Enemy" || !col.gameObject.activeInHierarchy)
-				continue;
-
-			Vector3 toEnemy = col.transform.position - position;
-			if(Vector3.Dot(toEnemy, forward) < 0f)
-				continue;
-
-			float distance = toEnemy.magnitude;
-			if(distance < nearestDistance)
-			{
-				nearestDistance = distance;
-				nearest = col.transform;
-			}
+			Vector3 toEnemy = enemy.transform.position - transform.position;
+			if(enemy.tag == "Enemy" && Vector3.Dot(toEnemy, transform.forward) > 0f && (target == null || toEnemy.magnitude < Vector3.Distance(target.position, transform.position)))
+				target = enemy.transform;
 		}
-		return nearest;
+		Fire(transform.position, target);
+
+		if(--AMOUNT == 0)
+			Player.Instance.WeaponOutOfAmmo(WEAPON_ID);
+	}
+
+	void Fire(Vector3 position, Transform target)
+	{
+		GameObject bullet = _bulletRecycler.NEXT_FREE;
+		bullet.transform.position = position;
+		bullet.transform.rotation = transform.rotation;
+		bullet.GetComponent<WeaponBullet>().Fly(_bulletRecycler, this, target);
 	}
 }
 
-// A weapon's bullet (added to the pooled bullet by its Weapon when the prefab has none): flies forward at the weapon's
-// BULLET_SPEED (a guided rocket turns toward its target), and on touching a collider gives the weapon's IMPACT:
-// a player's bullet to a demon ("Enemy": HitBYBullet) or an obstacle (DoImpactOnMe), a demon's bullet to the player
-// (HitBYBullet); then it goes back to its pool. Unused, it goes back after a while.
+// On the weapons' bullet prefabs: flies forward at its weapon's BULLET_SPEED (a rocket turns toward its target) and
+// gives the weapon's IMPACT to what it touches: the player's bullets to a demon's sensor or an obstacle, a demon's
+// bullets to the player. Then, or after three seconds, it goes back to its pool.
 public class WeaponBullet : MonoBehaviour
 {
-	private const float LIFE_TIME = 3f;
+	ObjectRecycler _recycler;
+	Weapon _weapon;
+	Transform _target;
+	bool _isFromPlayer;
+	float _lifeLeft;
 
-	private ObjectRecycler _recycler;
-	private Transform _myTransform;
-	private Transform _target;
-	private float _speed;
-	private float _impact;
-	private float _rotationSpeed;
-	private float _lifeLeft;
-	private bool _isFromPlayer;
-	private bool _isFlying;
-
-	public void Fly(ObjectRecycler recycler, float speed, float impact, float rotationSpeed, Transform target, bool isFromPlayer)
+	public void Fly(ObjectRecycler recycler, Weapon weapon, Transform target)
 	{
 		_recycler = recycler;
-		_myTransform = transform;
-		_speed = speed;
-		_impact = impact;
-		_rotationSpeed = rotationSpeed;
+		_weapon = weapon;
 		_target = target;
-		_isFromPlayer = isFromPlayer;
-		_lifeLeft = LIFE_TIME;
-		_isFlying = true;
+		_isFromPlayer = weapon.transform.root == Player.Instance.transform;
+		_lifeLeft = 3f;
 	}
 
 	void Update()
 	{
-		if(!_isFlying || IsGamePaused())
+		if(GameplayManager.Instance.MAIN_GAME_STATE == GameplayManager.MainGameState.PauseGame || GameplayManager.Instance.MAIN_GAME_STATE == GameplayManager.MainGameState.PauseGameAnim)
 			return;
 
-		float dt = Time.deltaTime;
+		if(_target != null && _target.gameObject.activeInHierarchy)
+			transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(_target.position - transform.position), _weapon.BULLET_ROTATION_SPEED * Time.deltaTime);
+		transform.position += transform.forward * _weapon.BULLET_SPEED * Time.deltaTime;
 
-		if(_target != null)
-		{
-			if(!_target.gameObject.activeInHierarchy)
-			{
-				_target = null;
-			}
-			else
-			{
-				Vector3 toTarget = _target.position - _myTransform.position;
-				if(toTarget.sqrMagnitude > 0f)
-					_myTransform.rotation = Quaternion.Slerp(_myTransform.rotation, Quaternion.LookRotation(toTarget), _rotationSpeed * dt);
-			}
-		}
-
-		_myTransform.position += _myTransform.forward * _speed * dt;
-
-		_lifeLeft -= dt;
+		_lifeLeft -= Time.deltaTime;
 		if(_lifeLeft <= 0f)
-			GoBackToPool();
+			_recycler.freeObject(gameObject);
 	}
 
 	void OnTriggerEnter(Collider other)
 	{
-		if(!_isFlying || other == null)
+		if(_isFromPlayer && other.tag == "Enemy")
+			other.SendMessage("HitBYBullet", _weapon.IMPACT, SendMessageOptions.DontRequireReceiver);
+		else if(_isFromPlayer && other.GetComponent<ObstacleCollision>() != null)
+			other.SendMessage("DoImpactOnMe", _weapon.IMPACT, SendMessageOptions.DontRequireReceiver);
+		else if(!_isFromPlayer && other.tag == "Player")
+			Player.Instance.HitBYBullet(Mathf.RoundToInt(_weapon.IMPACT));
+		else
 			return;
 
-		GameObject hit = other.gameObject;
-
-		if(_isFromPlayer)
-		{
-			if(hit.tag == "Enemy")
-			{
-				hit.SendMessage("HitBYBullet", _impact, SendMessageOptions.DontRequireReceiver);
-				GoBackToPool();
-			}
-			else if(IsObstacle(hit))
-			{
-				hit.SendMessage("DoImpactOnMe", _impact, SendMessageOptions.DontRequireReceiver);
-				GoBackToPool();
-			}
-		}
-		else if(hit.tag == "Player")
-		{
-			Player player = FindPlayer(hit.transform);
-			if(player != null)
-				player.HitBYBullet(Mathf.RoundToInt(_impact));
-			GoBackToPool();
-		}
-	}
-
-	private static bool IsObstacle(GameObject hit)
-	{
-		return hit.GetComponent<ObstacleCollision>() != null ||
-			hit.tag == "DestroyableObstacle" || hit.tag == "Obstacle" || hit.tag == "Wall" || hit.tag == "DoorWall";
-	}
-
-	private static Player FindPlayer(Transform hit)
-	{
-		for(Transform t = hit; t != null; t = t.parent)
-		{
-			Player player = t.GetComponent<Player>();
-			if(player != null)
-				return player;
-		}
-		return Player.Instance;
-	}
-
-	private void GoBackToPool()
-	{
-		_isFlying = false;
-		_target = null;
-		if(_recycler != null)
-			_recycler.freeObject(gameObject);
-		else
-			gameObject.SetActiveRecursively(false);
-	}
-
-	private static bool IsGamePaused()
-	{
-		GameplayManager gameplay = GameplayManager.Instance;
-		return gameplay != null &&
-			(gameplay.MAIN_GAME_STATE == GameplayManager.MainGameState.PauseGame ||
-			 gameplay.MAIN_GAME_STATE == GameplayManager.MainGameState.PauseGameAnim);
+		_recycler.freeObject(gameObject);
 	}
 }

@@ -26,57 +26,16 @@ public class StagePieceInfo : MonoBehaviour
 	// A building piece's items: children that carry their own StagePieceInfo.
 	public Transform BUILDING_ITEMS;
 
-	private Transform _myTransform;
-	private GameObject _myGameObject;
-	private bool _isFree = true;
-	private List<Demon> _incubatedDemons;
-
-	public Transform MY_TRANSFORM
-	{
-		get
-		{
-			if(_myTransform == null)
-				_myTransform = transform;
-			return _myTransform;
-		}
-	}
-
-	public GameObject GAME_OBJECT
-	{
-		get
-		{
-			if(_myGameObject == null)
-				_myGameObject = gameObject;
-			return _myGameObject;
-		}
-	}
+	public Transform MY_TRANSFORM { get { return transform; } }
+	public GameObject GAME_OBJECT { get { return gameObject; } }
 
 	public Transform PRE_PIECE { get; set; }
-
 	public Transform POST_PIECE { get; set; }
-
-	public bool IS_FREE
-	{
-		get { return _isFree; }
-		set { _isFree = value; }
-	}
+	public bool IS_FREE { get; set; }
 
 	// The demons DemonManager hatched on this piece.
-	public List<Demon> INCUBATED_DEMONS_LIST
-	{
-		get
-		{
-			if(_incubatedDemons == null)
-				_incubatedDemons = new List<Demon>();
-			return _incubatedDemons;
-		}
-	}
-
-	void Awake()
-	{
-		_myTransform = transform;
-		_myGameObject = gameObject;
-	}
+	List<Demon> _incubatedDemons = new List<Demon>();
+	public List<Demon> INCUBATED_DEMONS_LIST { get { return _incubatedDemons; } }
 
 	public void ResetToDefault()
 	{
