@@ -21,7 +21,6 @@ namespace UnityEngine
 
         static readonly Type[] blankParts = { typeof(Renderer), typeof(AudioSource), typeof(Animation), typeof(Rigidbody), typeof(Collider), typeof(CharacterController), typeof(Camera), typeof(TextMesh) };
         internal static bool IsBlankPart(Type t) { return Array.IndexOf(blankParts, t) >= 0; }
-        internal static Type BlankPartType(Type t) { return t; }
 
         internal static Transform BlankChild(Transform parent, string name)
         {

@@ -120,7 +120,7 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return Engine.IsBlankPart(type) && !destroyed ? AddComponent(Engine.BlankPartType(type)) : null;
+            return Engine.IsBlankPart(type) && !destroyed ? AddComponent(type) : null;
         }
         public Component GetComponent(string type)
         {

@@ -291,9 +291,9 @@ namespace UnityEngine
 
     public static partial class Physics
     {
-        public static readonly List<(Collider, Collider)> ignored = new List<(Collider, Collider)>();
-        public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore) { if (ignore) ignored.Add((a, b)); else ignored.Remove((a, b)); }
+        // There is no collision detection to tell what to ignore.
+        public static void IgnoreCollision(Collider a, Collider b) { }
+        public static void IgnoreCollision(Collider a, Collider b, bool ignore) { }
         public static void IgnoreLayerCollision(int a, int b) { }
         public static void IgnoreLayerCollision(int a, int b, bool ignore) { }
 

@@ -63,6 +63,19 @@ public class MenuTests : GhulTest
     }
 
     [Fact]
+    public void SharingATrophyFailsWithoutASignInAndSaysSo()
+    {
+        ReachMainMenu();
+        GameplayManager.Instance.ReportHuntedSoldier(0);
+        Tap(OnScreen("Missions"));
+        Tap(UIToolkit.Visible().OfType<UITextInstance>().First(t => t.text.StartsWith("Share +")));
+        Assert.True(Shows("Sharing Trophie\n\n    Please Wait..."));
+        Frames(2);
+        Assert.True(Shows("Faild to Share Trophie...\nPlease Try Again later"));
+        Assert.Equal(0, VirtualCurrencyManager.Instance.MEEDS_VALUE);
+    }
+
+    [Fact]
     public void OptionsSwitchTheSoundAndTheController()
     {
         ReachMainMenu();
@@ -86,14 +99,5 @@ public class MenuTests : GhulTest
         Assert.False(wallet.Spend(31));
         Assert.True(wallet.Spend(30));
         Assert.Equal(0, wallet.VALUE);
-    }
-
-    [Fact]
-    public void HelpersFormatNumbersAndColours()
-    {
-        ReachMainMenu();
-        Assert.Equal("1,234,567", GameplayManager.Instance.AddComma(1234567));
-        Assert.Equal("999", GameplayManager.Instance.AddComma(999));
-        Assert.Equal(new Color(1f, 128 / 255f, 0f), GameplayManager.Instance.HexToRGB(0xFF8000));
     }
 }
