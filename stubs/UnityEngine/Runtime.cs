@@ -154,7 +154,7 @@ namespace UnityEngine
         internal static void BeginFrame() { drawing = new List<string>(); }
         static string R(Rect r) { return string.Format(CultureInfo.InvariantCulture, "{0:0},{1:0} {2:0}x{3:0}", r.x, r.y, r.width, r.height); }
         public static void DrawTexture(Rect position, Texture image) { drawing.Add("texture " + (image == null ? "none" : image.name) + " at " + R(position)); }
-        public static void Label(Rect position, string text) { drawing.Add("label \"" + text + "\" at " + R(position) + " color " + color); }
+        public static void Label(Rect position, string text) { if (text != "") drawing.Add("label \"" + text + "\" at " + R(position) + " color " + color); }
         public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
         public static bool Button(Rect position, string text) { drawing.Add("button \"" + text + "\" at " + R(position)); return false; }
     }

@@ -20,7 +20,7 @@ public class ChangeThemeAreaTrigger : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		if(other == null || other.tag != "Player")
+		if(other.tag != "Player")
 			return;
 
 		DoorFunc func = MyType;
