@@ -58,7 +58,6 @@ public class GameplayManager : MonoBehaviour
 	float _fontScale;
 	Color _color01;
 	Color _color02;
-	bool _isInitialized;
 
 	// Screens
 	List<UIButton> MainMenuUI, OptionsUI, PauseUI, ReviveUI, NotEnoughCelestsUI, NotEnoughMeedsUI, PauseBtnUI, CurrencyUI;
@@ -107,22 +106,15 @@ public class GameplayManager : MonoBehaviour
 	// The logos in the order of LogoManager's Display methods, then every manager's initialization and the main menu.
 	IEnumerator ShowLogosAndInitialize()
 	{
-		if(LogoManager.Instance)
-		{
-			LogoManager.Instance.DisplaySYTERIOLogo();
-			yield return new WaitForSeconds(LogoSeconds);
-			LogoManager.Instance.DisplayDSLogo();
-			yield return new WaitForSeconds(LogoSeconds);
-			LogoManager.Instance.DisplaySplashColor();
-			yield return new WaitForSeconds(LogoSeconds);
-			LogoManager.Instance.DisplaySplashBW();
-			yield return new WaitForSeconds(LogoSeconds);
-			LogoManager.Instance.gameObject.SetActive(false);
-		}
-		else
-		{
-			yield return new WaitForSeconds(0f);
-		}
+		LogoManager.Instance.DisplaySYTERIOLogo();
+		yield return new WaitForSeconds(LogoSeconds);
+		LogoManager.Instance.DisplayDSLogo();
+		yield return new WaitForSeconds(LogoSeconds);
+		LogoManager.Instance.DisplaySplashColor();
+		yield return new WaitForSeconds(LogoSeconds);
+		LogoManager.Instance.DisplaySplashBW();
+		yield return new WaitForSeconds(LogoSeconds);
+		LogoManager.Instance.gameObject.SetActive(false);
 
 		InitializeGame();
 		ShowMainMenu();
@@ -142,17 +134,13 @@ public class GameplayManager : MonoBehaviour
 
 		// GameplayManager's screens: after the other menus' sprites, so that its buttons lie above them
 		BuildScreens();
-		_isInitialized = true;
 
 		MainMenuCameraManager.Instance.Initialization();
 
 		// Cameras: CameraManager's outside scene brings the CityManager
 		CameraManager.Instance.LoadTextures();
 		AnimationCameraManager.Instance.LoadTextures();
-		if(CityManager.Instance)
-		{
-			CityManager.Instance.Initialization();
-		}
+		CityManager.Instance.Initialization();
 
 		// The track: what goes on the pieces, then the pieces
 		DecorationManager.Instance.Initialization();
@@ -231,10 +219,7 @@ public class GameplayManager : MonoBehaviour
 		ResetRunRecord();
 		_preOrder = null;
 
-		if(StageManager.Instance)
-		{
-			StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Single;
-		}
+		StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Single;
 		SinglePieceManager.Instance.StartupPieces(sameTheme);
 
 		AnimationCameraManager.Instance.EnableCamera(false);
@@ -291,10 +276,7 @@ public class GameplayManager : MonoBehaviour
 		DoublePieceManager.Instance.ResetToDefault();
 		BuidlingPieceManager.Instance.ResetToDefault();
 		DoorManager.Instance.ResetToDefault();
-		if(CityManager.Instance)
-		{
-			CityManager.Instance.ResetToDefault();
-		}
+		CityManager.Instance.ResetToDefault();
 		DemonManager.Instance.ResetToDefault();
 		ObstacleManager.Instance.ResetToDefault();
 		CoinManager.Instance.ResetToDefault();
@@ -497,21 +479,16 @@ public class GameplayManager : MonoBehaviour
 	// Completes, once, the trophy of TrophiesManager at this index.
 	void CompleteTrophie(int index)
 	{
-		TrophiesManager trophies = TrophiesManager.Instance;
-		if(!trophies || trophies.ListOfTrophies == null || index >= trophies.ListOfTrophies.Count)
-		{
-			return;
-		}
-		Trophie trophie = trophies.ListOfTrophies[index];
+		Trophie trophie = TrophiesManager.Instance.ListOfTrophies[index];
 		if(trophie.Status == 0)
 		{
-			trophies.CompleteTrophie(trophie);
+			TrophiesManager.Instance.CompleteTrophie(trophie);
 		}
 	}
 
 	public void UpdateMeedAndCelestValue()
 	{
-		if(_meedsValueTxt == null || !VirtualCurrencyManager.Instance)
+		if(_meedsValueTxt == null)
 		{
 			return;
 		}
@@ -521,10 +498,6 @@ public class GameplayManager : MonoBehaviour
 
 	void UpdateHUD()
 	{
-		if(_hudDistanceTxt == null)
-		{
-			return;
-		}
 		_hudDistanceTxt.text = AddComma((int)RUN_DISTANCE) + " m";
 		_hudScoreTxt.text = "Score " + AddComma(RUN_SCORE);
 		_hudDemonsTxt.text = "Demons " + AddComma(RUN_HUNTED_DEMONS);
@@ -860,19 +833,11 @@ public class GameplayManager : MonoBehaviour
 	// The pause button shows while the run's HUD does, except while the game is paused.
 	void SetPauseButton(bool visible)
 	{
-		if(PauseBtnUI == null)
-		{
-			return;
-		}
 		SetHidden(PauseBtnUI, PauseBtnTextUI, !(visible && _isHUDShown));
 	}
 
 	void DisplayHUD(bool val)
 	{
-		if(HUDTextUI == null)
-		{
-			return;
-		}
 		_isHUDShown = val;
 		UpdateHUD();
 		foreach(UITextInstance txt in HUDTextUI)
@@ -932,10 +897,6 @@ public class GameplayManager : MonoBehaviour
 
 	public void DisplayMainMenuUI(bool val)
 	{
-		if(!_isInitialized)
-		{
-			return;
-		}
 		// TrophiesManager's Back returns to the main menu; from the pause's Missions, that is the pause screen.
 		if(val && MAIN_GAME_STATE == MainGameState.PauseGame)
 		{
@@ -953,10 +914,6 @@ public class GameplayManager : MonoBehaviour
 
 	public void DisplayMissionsUI(bool val)
 	{
-		if(!_isInitialized)
-		{
-			return;
-		}
 		if(val)
 		{
 			SUB_GAME_STATE = SubGameState.Missions;
@@ -972,10 +929,6 @@ public class GameplayManager : MonoBehaviour
 
 	public void DisplayOptionsUI(bool val)
 	{
-		if(!_isInitialized)
-		{
-			return;
-		}
 		if(val)
 		{
 			_soundTxt.text = "Sound: " + (SFXBGMManager.Instance.GetEnableAudioStatus() ? "On" : "Off");
@@ -988,10 +941,6 @@ public class GameplayManager : MonoBehaviour
 
 	public void DisplayPauseUI(bool val)
 	{
-		if(!_isInitialized)
-		{
-			return;
-		}
 		if(val)
 		{
 			SUB_GAME_STATE = SubGameState.None;
@@ -1002,10 +951,6 @@ public class GameplayManager : MonoBehaviour
 
 	public void DisplayReviveUI(bool val)
 	{
-		if(!_isInitialized)
-		{
-			return;
-		}
 		if(val)
 		{
 			_reviveDistanceTxt.text = "Distance: " + AddComma((int)RUN_DISTANCE) + " m";
@@ -1016,19 +961,11 @@ public class GameplayManager : MonoBehaviour
 
 	public void DisplayNotEnoughCelestsUI(bool val)
 	{
-		if(!_isInitialized)
-		{
-			return;
-		}
 		SetHidden(NotEnoughCelestsUI, NotEnoughCelestsTextUI, !val);
 	}
 
 	public void DisplayNotEnoughMeedsUI(bool val)
 	{
-		if(!_isInitialized)
-		{
-			return;
-		}
 		SetHidden(NotEnoughMeedsUI, NotEnoughMeedsTextUI, !val);
 	}
 
@@ -1044,10 +981,6 @@ public class GameplayManager : MonoBehaviour
 
 	public void DisplayDarkUIBackLayer(bool val)
 	{
-		if(_darkUIBackLayer == null)
-		{
-			return;
-		}
 		_darkUIBackLayer.hidden = !val;
 	}
 
