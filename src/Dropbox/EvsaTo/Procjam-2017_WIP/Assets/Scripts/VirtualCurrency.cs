@@ -18,14 +18,9 @@ public class VirtualCurrency
 	// False, and nothing spent, when the wallet would go below zero.
 	public bool Spend(int amount)
 	{
-		if(amount < 0)
+		if(VALUE - amount < 0)
 			return false;
-		int value = VALUE;
-		if(value - amount < 0)
-			return false;
-		if(amount == 0)
-			return true;
-		Save(value - amount);
+		Save(VALUE - amount);
 		return true;
 	}
 
