@@ -117,11 +117,6 @@ public static class GhulScene
         var info = Make("InfoCameraManger").AddComponent<InfoCameraManger>();
         info.Menus_SheetManager = menusSheet;
         info.TextSheetManager = textSheet;
-        info.BackGroundCamera = Make("InfoBackGroundCamera");
-        info.BackGroundCamera.AddComponent<Camera>();
-        info.BGRenderer = Make("InfoBGPlane", info.BackGroundCamera.transform).AddComponent<Renderer>();
-        info.MovingLight1 = Make("MovingLight1", info.BackGroundCamera.transform).transform;
-        info.MovingLight2 = Make("MovingLight2", info.BackGroundCamera.transform).transform;
         Make("OtherInputManager").AddComponent<OtherInputManager>().TextSheetManager = textSheet;
         Make("ControlManager").AddComponent<ControlManager>().Gameplay_SheetManager = gameplaySheet;
         Make("JoystickManager").AddComponent<JoystickManager>().Gameplay_SheetManager = gameplaySheet;
@@ -160,7 +155,10 @@ public static class GhulScene
             Make(weapon, go.transform).AddComponent<Weapon>();
         Make("Magnet", go.transform).AddComponent<MagnetTrigger>();
         Make("LookAtTarget", go.transform).transform.localPosition = new Vector3(0, 0, 20);
-        var jett = Make("Jett", Make("Body", go.transform).transform);
+        var body = Make("Body", go.transform);
+        body.AddComponent<MotorshipCollision>();
+        Make("EngineFlame", body.transform).AddComponent<MotorshipEngineFire>();
+        var jett = Make("Jett", body.transform);
         Animated(jett, "Ride", 1f, "RideJump", 1f);
         var player = go.AddComponent<Player>();
         player.Gameplay_SheetManager = gameplaySheet;

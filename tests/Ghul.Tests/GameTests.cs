@@ -91,6 +91,35 @@ public class MenuTests : GhulTest
     }
 
     [Fact]
+    public void InfoScrollsTheCreditsOverACrossFadingBackgroundAndOpensAgainAfterBack()
+    {
+        ReachMainMenu();
+        Tap(OnScreen("Options"));
+        Tap(OnScreen("Info"));
+        var background = InfoCameraManger.Instance.BGRenderer.material;
+        var seen = new HashSet<string>();
+        for (int i = 0; i < 4; i++)
+        {
+            Frames(125);
+            seen.Add(background.GetTexture("_MainTex")?.name);
+            seen.Add(background.GetTexture("_Texture2")?.name);
+        }
+        Assert.Superset(new HashSet<string> { "0", "1", "2" }, seen);
+        Frames(400);
+        var credits = UIToolkit.Visible().OfType<UITextInstance>().First(t => t.text.StartsWith("Developed & Published by Mimemex"));
+        float top = credits.screenRect.y;
+        Frames(60);
+        Assert.True(credits.screenRect.y < top);
+        Assert.Empty(Debug.Errors);
+
+        Tap(OnScreen("Back"));
+        Assert.True(Shows("Info") && Shows("Sound: On"));
+        Tap(OnScreen("Info"));
+        Frames(300);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void AWalletRefusesToGoBelowZeroOrToRewardNothing()
     {
         var wallet = new VirtualCurrency("Meeds", 0);

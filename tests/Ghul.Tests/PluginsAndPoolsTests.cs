@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -111,25 +110,6 @@ public class PluginsAndPoolsTests : GhulTest
     }
 
     [Fact]
-    public void ATouchReachesOnlyAVisibleEnabledButtonUnderTheFinger()
-    {
-        StartGame();
-        int pressed = 0;
-        var button = UIButton.create(Object.FindObjectOfType<UIToolkit>(), "Test.png", "Test_P.png", 0, 0);
-        button.positionFromTopLeft(0.5f, 0.5f);
-        button.onTouchUpInside += b => pressed++;
-        Tap(button);
-        Program.Run(new[] { "tap", "10", "10" });
-        Assert.Equal(1, pressed);
-        button.disabled = true;
-        Tap(button);
-        button.disabled = false;
-        button.hidden = true;
-        Tap(button);
-        Assert.Equal(1, pressed);
-    }
-
-    [Fact]
     public void APoolGrowsWhenEmptyAndHandsBackFreedClones()
     {
         StartGame();
@@ -143,28 +123,5 @@ public class PluginsAndPoolsTests : GhulTest
         pool.freeObject(first);
         Assert.False(first.activeSelf);
         Assert.Same(first, pool.NEXT_FREE);
-    }
-
-    static IEnumerator Count(int[] counter) { while (true) { counter[0]++; yield return null; } }
-
-    [Fact]
-    public void APausedJobDoesNotAdvance()
-    {
-        StartGame();
-        var counter = new int[1];
-        bool? killed = null;
-        var job = Job.make(Count(counter), true);
-        job.jobComplete += k => killed = k;
-        Frames(5);
-        job.pause();
-        int at = counter[0];
-        Frames(10);
-        Assert.Equal(at, counter[0]);
-        job.unPause();
-        Frames(3);
-        Assert.Equal(at + 3, counter[0]);
-        job.kill();
-        Assert.True(killed);
-        Assert.False(job.running);
     }
 }

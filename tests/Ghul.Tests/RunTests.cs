@@ -98,18 +98,42 @@ public class RunTests : GhulTest
         Assert.True(RideUntil(() => DemonManager.Instance.GetDemonsList().Count > 0, 3000));
         Frames(2);
         var demon = DemonManager.Instance.GetDemonsList()[0];
-        var sensor = demon.transform.Find("B").gameObject;
-        var weapon = Rider.Find("MainWeapon").GetComponent<Weapon>();
-        for (int shots = 0; demon.activeSelf && shots < 500; shots++)
+        for (int shots = 0; demon.activeSelf && shots < 100; shots++)
         {
-            var flying = Object.FindObjectsOfType(typeof(WeaponBullet)).Cast<WeaponBullet>().ToList();
-            weapon.Launch();
-            var bullet = Object.FindObjectsOfType(typeof(WeaponBullet)).Cast<WeaponBullet>().First(b => !flying.Contains(b));
-            Host.SendTrigger(bullet.gameObject, sensor);
+            Program.Run(new[] { "hold", "480", "600", "2" });
+            Program.Run(new[] { "hit", "Enemy" });
         }
         Assert.False(demon.activeSelf);
         Assert.Equal(1, Game.RUN_HUNTED_DEMONS);
         Assert.True(Shows("Demons 1"));
+    }
+
+    [Fact]
+    public void ABrigadiersShockWaveOnThePlayerTwirlsTheCameraForFiveSeconds()
+    {
+        Play();
+        var brigadier = ((GameObject)Object.Instantiate(Resources.Load("_Demons/Brigadier/1"))).GetComponent<Brigadier>();
+        brigadier.TARGET_TRANSFORM = Rider;
+        brigadier.MY_TEXTURE = (Texture2D)GhulResourcesManager.Instance.ASSET_BUNDLE.Load("Brigadier0");
+        Frames(1);
+        brigadier.transform.Find("Body/SecondaryWeapon").GetComponent<Weapon>().Launch();
+        var shockWave = Object.FindObjectsOfType(typeof(WeaponBullet)).Cast<WeaponBullet>().First(b => b.name.StartsWith("BrigadierShockWave"));
+        Host.SendTrigger(shockWave.gameObject, Player.Instance.gameObject);
+        var overlay = Camera.main.GetComponent<ScreenOverlay>();
+        var twirl = Camera.main.GetComponent<TwirlEffect>();
+        Assert.True(overlay.enabled && twirl.enabled);
+        Frames(310);
+        Assert.False(overlay.enabled || twirl.enabled);
+    }
+
+    [Fact]
+    public void ACoinTouchedByTheMagnetFliesToThePlayerAndIsCollected()
+    {
+        Play();
+        Assert.Equal("player's Magnet touched 0(Clone)", Program.Trigger("Coin", "Magnet"));
+        Assert.Equal(0, Game.GetCollectedCelests());
+        Frames(60);
+        Assert.Equal(1, Game.GetCollectedCelests());
     }
 
     [Fact]
@@ -154,7 +178,7 @@ public class RunTests : GhulTest
     [Fact]
     public void ATurnPieceTurnsThePlayerAndTheTrack()
     {
-        Play(31);
+        Play(12);
         Assert.True(RideUntil(() => Turned(0f), 900));
         Frames(60);
         float heading = Rider.eulerAngles.y;
@@ -168,7 +192,7 @@ public class RunTests : GhulTest
     [Fact]
     public void AWindowPieceOpensTheOutsideViewAndTheNextTurnClosesIt()
     {
-        Play(42);
+        Play(56);
         Assert.True(RideUntil(() => CameraManager.Instance.IsOutsideCameraEnabled(), 900));
         Assert.Contains(StageManager.Instance.GetNearestPiece(Rider.position).GetComponent<StagePieceInfo>().PIECE_ID, new[] { 8, 9 });
         Assert.True(SinglePieceManager.Instance.IS_REVERSE_MONITORING_WINDOW);

@@ -75,7 +75,8 @@ public class Weapon : MonoBehaviour
 
 // On the weapons' bullet prefabs: flies forward at its weapon's BULLET_SPEED (a rocket turns toward its target) and
 // gives the weapon's IMPACT to what it touches: the player's bullets to a demon's sensor or an obstacle, a demon's
-// bullets to the player. Then, or after three seconds, it goes back to its pool.
+// bullets to the player, a Demonic weapon's with its effect on the camera. Then, or after three seconds, it goes back
+// to its pool.
 public class WeaponBullet : MonoBehaviour
 {
 	ObjectRecycler _recycler;
@@ -114,7 +115,11 @@ public class WeaponBullet : MonoBehaviour
 		else if(_isFromPlayer && other.GetComponent<ObstacleCollision>() != null)
 			other.SendMessage("DoImpactOnMe", _weapon.IMPACT, SendMessageOptions.DontRequireReceiver);
 		else if(!_isFromPlayer && other.tag == "Player")
+		{
 			Player.Instance.HitBYBullet(Mathf.RoundToInt(_weapon.IMPACT));
+			if(_weapon.WEAPON_CATEGORY == Weapon.WeaponCategory.Demonic)
+				CameraManager.Instance.SetDemonicEffect(_weapon.WEAPON_ID);
+		}
 		else
 			return;
 
