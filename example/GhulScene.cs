@@ -32,6 +32,7 @@ public static class GhulScene
     public static void Build()
     {
         Host.NewScene();
+        Host.SetGround(-6f);
         Make("GhulResourcesManager").AddComponent<GhulResourcesManager>();
         Make("PlayerPrefsManager").AddComponent<PlayerPrefsManager>();
         var gameplay = Make("GameplayManager").AddComponent<GameplayManager>();

@@ -50,7 +50,7 @@ public static class Program
     // The player, or its part named PART, touches the nearest active object tagged TAG.
     public static string Trigger(string tag, string part = null)
     {
-        return WithNearest(tag, (player, target) =>
+        return WithNearest(tag, false, (player, target) =>
         {
             var toucher = part == null ? player : player.GetComponentsInChildren<Transform>().Where(t => t.name == part).Select(t => t.gameObject).FirstOrDefault();
             if (toucher == null) return "the player has no part " + part;
@@ -59,10 +59,11 @@ public static class Program
         });
     }
 
-    // Every flying bullet touches the active object tagged TAG nearest the player; WeaponBullet decides what it does.
+    // Every flying bullet touches the active object tagged TAG nearest the player (`hit Player`: the player itself);
+    // WeaponBullet decides what it does.
     public static string Hit(string tag)
     {
-        return WithNearest(tag, (player, target) =>
+        return WithNearest(tag, true, (player, target) =>
         {
             var bullets = UnityEngine.Object.FindObjectsOfType(typeof(WeaponBullet)).Cast<WeaponBullet>().ToList();
             if (bullets.Count == 0) return "no bullet flies";
@@ -71,12 +72,13 @@ public static class Program
         });
     }
 
-    // Runs the touch with the player and the active object tagged TAG nearest it, or says which is missing.
-    static string WithNearest(string tag, Func<GameObject, GameObject, string> touch)
+    // Runs the touch with the player and the active object tagged TAG nearest it (the player itself only where
+    // orSelf), or says which is missing.
+    static string WithNearest(string tag, bool orSelf, Func<GameObject, GameObject, string> touch)
     {
         var player = Host.FindWithTag("Player").FirstOrDefault();
         if (player == null) return "no player";
-        var target = Host.FindWithTag(tag).Where(g => g != player)
+        var target = Host.FindWithTag(tag).Where(g => orSelf || g != player)
             .OrderBy(g => Vector3.Distance(g.transform.position, player.transform.position)).FirstOrDefault();
         if (target == null) return "nothing tagged " + tag;
         return touch(player, target);

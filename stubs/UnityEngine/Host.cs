@@ -19,8 +19,10 @@ namespace UnityEngine
         {
             Engine.Reset();
             Engine.ResetClock();
+            Resources.Reset();
             Time.Reset();
             Input.Reset();
+            Ground = null;
             GUI.BeginFrame();
         }
 
@@ -29,6 +31,10 @@ namespace UnityEngine
 
         public static void SetScreenSize(int width, int height) { Screen.width = width; Screen.height = height; }
         public static void SetAcceleration(Vector3 a) { Input.acceleration = a; }
+
+        // The one flat ground that CharacterController.Move stands on; none unless set.
+        public static float? Ground { get; private set; }
+        public static void SetGround(float? y) { Ground = y; }
 
         // A finger at x, y in pixels from the top left of the screen (Unity's touches count from the bottom left).
         public static void TouchDown(int finger, float x, float y)

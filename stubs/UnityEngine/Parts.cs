@@ -266,7 +266,8 @@ namespace UnityEngine
 
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
-    // Moves its transform by the motion it is given; nothing is in its way.
+    // Moves its transform by the motion it is given; only the host's flat ground is in its way: the motion stops
+    // where the controller's bottom would go below it.
     public partial class CharacterController : Collider
     {
         public float height = 2f, radius = 0.5f, slopeLimit = 45f, stepOffset = 0.3f;
@@ -274,9 +275,13 @@ namespace UnityEngine
         public bool isGrounded;
         public CollisionFlags Move(Vector3 motion)
         {
-            transform.position += motion;
-            velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-            return CollisionFlags.None;
+            var position = transform.position + motion;
+            float bottom = position.y + center.y - height / 2f;
+            isGrounded = Host.Ground.HasValue && bottom <= Host.Ground.Value;
+            if (isGrounded) position.y += Host.Ground.Value - bottom;
+            velocity = Time.deltaTime > 0f ? (position - transform.position) / Time.deltaTime : Vector3.zero;
+            transform.position = position;
+            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
         public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return false; }
     }

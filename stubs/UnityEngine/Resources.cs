@@ -54,6 +54,9 @@ namespace UnityEngine
 
         public static void UnloadUnusedAssets() { }
 
+        // A new scene loads its prefabs anew: what the last one's scripts changed on them is gone, as at a new start.
+        internal static void Reset() { cache.Clear(); }
+
         static List<string[]> Lines()
         {
             if (lines == null || linesFrom != DataFile)

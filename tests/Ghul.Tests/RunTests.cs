@@ -108,6 +108,23 @@ public class RunTests : GhulTest
         Assert.True(Shows("Demons 1"));
     }
 
+    // The rider never fires here, so every bullet that flies is a demon's.
+    [Fact]
+    public void DemonsComeNearAndAttackARiderHeldOnTheTrack()
+    {
+        Play(22);
+        int health = Health();
+        Assert.True(RideUntil(() => Object.FindObjectsOfType(typeof(WeaponBullet)).Length > 0, 1200));
+        Assert.EndsWith("bullets touched Player", Program.Hit("Player"));
+        Assert.True(Health() < health);
+        Assert.Equal("nothing tagged Player", Program.Trigger("Player"));
+
+        health = Health();
+        Assert.True(RideUntil(() => Health() < health, 2400));
+        Assert.InRange(Rider.position.y, -5.1f, -4.9f);
+        Assert.Empty(Debug.Errors);
+    }
+
     [Fact]
     public void ABrigadiersShockWaveOnThePlayerTwirlsTheCameraForFiveSeconds()
     {
@@ -117,8 +134,7 @@ public class RunTests : GhulTest
         brigadier.MY_TEXTURE = (Texture2D)GhulResourcesManager.Instance.ASSET_BUNDLE.Load("Brigadier0");
         Frames(1);
         brigadier.transform.Find("Body/SecondaryWeapon").GetComponent<Weapon>().Launch();
-        var shockWave = Object.FindObjectsOfType(typeof(WeaponBullet)).Cast<WeaponBullet>().First(b => b.name.StartsWith("BrigadierShockWave"));
-        Host.SendTrigger(shockWave.gameObject, Player.Instance.gameObject);
+        Assert.Equal("1 bullets touched Player", Program.Hit("Player"));
         var overlay = Camera.main.GetComponent<ScreenOverlay>();
         var twirl = Camera.main.GetComponent<TwirlEffect>();
         Assert.True(overlay.enabled && twirl.enabled);
