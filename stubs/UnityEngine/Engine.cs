@@ -137,7 +137,7 @@ namespace UnityEngine
         static bool Live(MonoBehaviour b) { return !b.destroyed && b.enabledFlag && b.awoken && b.gameObject.activeInHierarchy; }
 
         // A prefab's parts start before the object that holds them (the General switches off its MagicCircle in Start).
-        static void Starts()
+        internal static void Starts()
         {
             foreach (var b in behaviours.Where(b => !b.started).OrderByDescending(b => Depth(b.transform)).ToArray())
                 if (!b.started && Live(b)) { b.started = true; Call(b, "Start"); }

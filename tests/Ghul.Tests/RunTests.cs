@@ -205,6 +205,18 @@ public class RunTests : GhulTest
         Assert.Empty(Debug.Errors);
     }
 
+    // Seed 6 meets a turn right after the door into the double lane.
+    [Fact]
+    public void PastADoorIntoTheDoubleLaneTheRiderRidesItToItsDoorOut()
+    {
+        Play(6);
+        Assert.True(RideUntil(() => StageManager.Instance.CURRENT_CATEGORY == StageManager.StageCategories.Double, 900));
+        Assert.True(RideUntil(() => StageManager.Instance.CURRENT_CATEGORY == StageManager.StageCategories.Single, 1500));
+        var offset = StageManager.Instance.GetNearestPiece(Rider.position).position - Rider.position;
+        Assert.InRange(new Vector2(offset.x, offset.z).magnitude, 0f, 60f);
+        Assert.Empty(Debug.Errors);
+    }
+
     [Fact]
     public void AWindowPieceOpensTheOutsideViewAndTheNextTurnClosesIt()
     {

@@ -38,13 +38,13 @@ public class ChangeThemeAreaTrigger : MonoBehaviour
 				{
 					SinglePieceManager.Instance.ConnectSingleToDouble();
 					StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Double;
-					DoublePieceManager.Instance.NextDoublePiece(1, 0);
+					DoublePieceManager.Instance.NextDoublePiece(Random.Range(7, 10), 0);
 				}
 				else if(StageManager.Instance.CURRENT_CATEGORY == StageManager.StageCategories.Double)
 				{
 					DoublePieceManager.Instance.ConnectDoubleToSingle();
 					StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Single;
-					SinglePieceManager.Instance.NextPiece(1, 0);
+					SinglePieceManager.Instance.NextPiece(Random.Range(7, 10), 0);
 				}
 				break;
 
@@ -59,7 +59,7 @@ public class ChangeThemeAreaTrigger : MonoBehaviour
 				{
 					BuidlingPieceManager.Instance.ConnectBuildingToSingle();
 					StageManager.Instance.CURRENT_CATEGORY = StageManager.StageCategories.Single;
-					SinglePieceManager.Instance.NextPiece(1, 0);
+					SinglePieceManager.Instance.NextPiece(Random.Range(7, 10), 0);
 				}
 				break;
 		}
