@@ -915,6 +915,10 @@ public class Player : Spaceship
         
         DispalyPlayerHealthBar(false);
         
+        foreach(UIButton _pulse in _playerHealthBar)
+        {
+            _pulse.destroy();
+        }
         _playerHealthBar.RemoveRange(0, _playerHealthBar.Count);
         _maxLifePulses = 25;
         float x = _healthBarBorder.width * 0.00053f;
@@ -1358,7 +1362,7 @@ public class Player : Spaceship
 
     public void SuperBlastPowerUp(int credit)
     {
-        IS_SUPER_BLAST = true;
+        IS_SUPER_BLAST = !IS_INVINCIBLE;
         superBlastBreakCounter += credit;
 
         if(IS_INVINCIBLE)
@@ -1494,6 +1498,10 @@ public class Player : Spaceship
         _currentWeapon = _demonWingsWeapon;
         MIN_FORWARD_VELOCITY = MAX_FORWARD_VELOCITY - 5;
         
+        if(IS_INVINCIBLE)
+        {
+            heightDamping = tempHeightDamping;
+        }
         tempHeightDamping = heightDamping;
         heightDamping *= 1.9f;
 
@@ -1566,6 +1574,10 @@ public class Player : Spaceship
             break;
         }
         
+        if(IS_INVINCIBLE)
+        {
+            heightDamping = tempHeightDamping;
+        }
         IS_INVINCIBLE = false;
         _currentWeapon = _mainWeapon;
         
@@ -1666,7 +1678,7 @@ public class Player : Spaceship
 
     public void RocketLauncher01PowerUp(int amount)
     {
-        IS_ROCKET_LAUNCHER_01 = true;
+        IS_ROCKET_LAUNCHER_01 = !IS_INVINCIBLE;
         _rocketLauncher01Weapon.AMOUNT += amount;
 
         if(IS_INVINCIBLE)
@@ -1707,6 +1719,7 @@ public class Player : Spaceship
             DispalyPlayerHealthBar(false);
             for (int i = 0; i < _lifeCount; i++)
             {
+                _playerHealthBar[_playerHealthBar.Count-1].destroy();
                 _playerHealthBar.RemoveAt(_playerHealthBar.Count-1);
             }
             DispalyPlayerHealthBar(true);
@@ -1880,7 +1893,7 @@ public class Player : Spaceship
             PlazmaBurst_Break_Parts.Break(MY_TRANSFORM);
             return;
         }
-        else
+        else if(IS_PLAZMA_BURST_GUNS)
         {
             plazmaBurstBreakCounter --;
         }
@@ -1890,7 +1903,7 @@ public class Player : Spaceship
             DeathGun_Break_Parts.Break(MY_TRANSFORM);
             return;
         }
-        else
+        else if(IS_DOUBLE_GIANT_GUNS)
         {
             doubleGiantBreakCounter --;
         }
@@ -1899,7 +1912,7 @@ public class Player : Spaceship
             DeactivateSuperBlastPowerUp();
             return;
         }
-        else
+        else if(IS_SUPER_BLAST)
         {
             superBlastBreakCounter --;
         }
@@ -2066,6 +2079,10 @@ public class Player : Spaceship
     public void ReviveEffect()
     {
         IS_REVIVINING = true;
+        if(_revivePlayerEffectJob != null)
+        {
+            _revivePlayerEffectJob.kill();
+        }
         _revivePlayerEffectJob = Job.make(StartReviveEffect(), true);
         _revivePlayerEffectJob.jobComplete += (bool wasKilled) => 
         { 
@@ -2107,6 +2124,10 @@ public class Player : Spaceship
     public void GettingHurtEffect()
     {
         IS_GETTING_HURT = true;
+        if(_gettingHurtEffectJob != null)
+        {
+            _gettingHurtEffectJob.kill();
+        }
         _gettingHurtEffectJob = Job.make(StartGettingHurtEffect(), true);
         _gettingHurtEffectJob.jobComplete += (bool wasKilled) => 
         { 
@@ -2398,6 +2419,7 @@ public class Player : Spaceship
             CONTROLABLE_MOVE = true;
         }
         SPACESHIP_BODY_ROTATION_SPEED = 2f;
+        MAX_X_LEAN_ANGLE = 30;
     }
 
     public void OutOfRange(float val)

@@ -128,6 +128,8 @@ public class AnimationCameraManager : MonoBehaviour
 	{
 		_isMovingToTarget = true;
 		_rotateCamera = true;
+		_pathPos.Clear();
+		_pathRot.Clear();
 		
 		Transform camPiece = StageManager.Instance.GetNearestPiece(CameraTransform.position);
 		Transform thePiece 	= StageManager.Instance.GetNearestPiece(targePos);			
@@ -160,8 +162,11 @@ public class AnimationCameraManager : MonoBehaviour
 		_targetPos = _pathPos[0];
 		_pathPos.RemoveAt(0);
 		
-		_targetRotation = _pathRot[0];
-		_pathRot.RemoveAt(0);
+		if(_pathRot.Count > 0)
+		{
+			_targetRotation = _pathRot[0];
+			_pathRot.RemoveAt(0);
+		}
 		
 		_fieldOfViewVal = 160;
 		

@@ -190,7 +190,7 @@ public class CameraManager : MonoBehaviour
 		_shakingDuration = 0;
 		_startShaking = false;
 		_delayedTime_DisableShockWaveEffect = 0;
-		DisableShockWaveEffect();
+		DisableAllEffects();
 		EnableOutsideCamera(false);
 		Player.Instance.SetCameraTransform(CameraTransform);
 	}
@@ -269,6 +269,7 @@ public class CameraManager : MonoBehaviour
 		}
 
 		CancelInvoke("SwitchTwirlAngle");
+		_delayedTime_SwitchTwirlAngle = 0;
 		_twirlEffect.enabled = false;
 		_enableTwirlEffect = false;
 		_screenOverlay.texture = null;
@@ -301,6 +302,7 @@ public class CameraManager : MonoBehaviour
 			return;
 		}
 		CancelInvoke("SwitchTwirlAngle");
+		_delayedTime_SwitchTwirlAngle = 0;
 		_twirlEffect.enabled = false;
 		_enableTwirlEffect = false;
 		_screenOverlay.texture = null;
@@ -321,6 +323,10 @@ public class CameraManager : MonoBehaviour
 
 	void DisableAllEffects()
 	{
+		CancelInvoke("DisableShockWaveEffect");
+		CancelInvoke("DisableGreenGasEffect");
+		_delayedTime_DisableShockWaveEffect = 0;
+		_delayedTime_DisableGreenGasEffect = 0;
 		DisableShockWaveEffect();
 		DisableGreenGasEffect();
 	}

@@ -177,7 +177,7 @@ public class ControlManager : MonoBehaviour
 	{
 		ENGINE_PULSES = ENGINE_PULSES + val;
 
-		int p = (int)ENGINE_PULSES;
+		int p = Mathf.Min((int)ENGINE_PULSES, EnginePuls.Count - 1);
 
 		for (int i = 0; i <= p; i ++)
 		{
@@ -205,9 +205,9 @@ public class ControlManager : MonoBehaviour
 
 	private void ShowCurrentEnginePlus()
 	{
-		int p = (int)ENGINE_PULSES;
+		int p = Mathf.Min((int)ENGINE_PULSES, EnginePuls.Count - 1);
 		
-		for (int i = 0; i <= p; i ++)
+		for (int i = 0; i <= p && ENGINE_PULSES > 0; i ++)
 		{
 			EnginePuls[i].hidden = false;
 		}

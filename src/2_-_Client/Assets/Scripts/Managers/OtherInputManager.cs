@@ -42,7 +42,7 @@ public class OtherInputManager : MonoBehaviour {
 		_notificationtxt.positionFromBottomLeft(0.05f, 0.05f);
 	}
 	
-	void FixedUpdate()
+	void Update()
 	{
 		if(!ENABLED) return;
 		
@@ -64,6 +64,7 @@ public class OtherInputManager : MonoBehaviour {
 			_receiver = null;
 			_callBackMethod = string.Empty;
 			
+			CancelInvoke("EnableNow");
 			CancelInvoke("flashText");	
 			_notificationtxt.hidden = true;
 		}		
