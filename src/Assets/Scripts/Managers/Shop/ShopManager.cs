@@ -197,6 +197,8 @@ public class ShopManager : MonoBehaviour {
         _quickOffersBtn1.highlightedTouchOffsets = new UIEdgeOffsets(30);
         _quickOffersBtn1.onTouchUpInside += delegate (UIButton sender) {
 			FlurryAnalytics.Instance().LogEvent("QOffer");
+			CancelInvoke("ResetQuickOffer01");
+			_delayedTime_ResetQuickOffer01 = 0;
 			ResetQuickOffer01();
 			ProcessOffer(_quickOffer1);
         };
@@ -231,6 +233,8 @@ public class ShopManager : MonoBehaviour {
         _quickOffersBtn2.highlightedTouchOffsets = new UIEdgeOffsets(30);
         _quickOffersBtn2.onTouchUpInside += delegate (UIButton sender) {
 			FlurryAnalytics.Instance().LogEvent("QOffer");
+			CancelInvoke("ResetQuickOffer02");
+			_delayedTime_ResetQuickOffer02 = 0;
 			ResetQuickOffer02();
 			ProcessOffer(_quickOffer2);
         };
@@ -475,7 +479,8 @@ public class ShopManager : MonoBehaviour {
 		if(val) {
 			Invoke("AnimateQuickOffer02Txt", 0.5f);
 			
-			if(_showArrowCount < 1) {
+			if(_showArrowCount < 2) {
+				_showArrowCount ++;
 				_quickOfferBuyArrow2.hidden = false;
 				_quickOfferBuyArrow2.positionFromCenter(-0.25f, -0.15f);
 				

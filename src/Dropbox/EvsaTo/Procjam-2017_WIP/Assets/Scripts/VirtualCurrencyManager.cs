@@ -796,6 +796,7 @@ public class VirtualCurrencyManager : MonoBehaviour
 	{
 		if (SpendMeeds (vOffer.Price)) 
 		{
+			TotalMeedsTxt.text = GameplayManager.Instance.AddComma(MEEDS_VALUE);
 			RewardCelests (vOffer.Amount);
 		} 
 		else 
