@@ -605,11 +605,11 @@ public class General : Demon
 		{
 			posY = 5;
 		}
-		else if(Player.Instance.MY_TRANSFORM.eulerAngles.x > 0.0f)
+		else if(Mathf.DeltaAngle(0.0f, Player.Instance.MY_TRANSFORM.eulerAngles.x) > 0.0f)
 		{
 			posY = 6;
 		}
-		else if(Player.Instance.MY_TRANSFORM.eulerAngles.x < 0.0f)
+		else if(Mathf.DeltaAngle(0.0f, Player.Instance.MY_TRANSFORM.eulerAngles.x) < 0.0f)
 		{
 			posY = 5;
 		}
@@ -879,6 +879,7 @@ public class General : Demon
 			DemonManager.Instance.RecycleDemon(gameObject,MY_ID);
 			GameplayManager.Instance.ReportHuntedGeneral(_soldierId);
 			SFXBGMManager.Instance.PlayPlayerPositiveSFX("HuntDemon");
+			return;
 		}
 		
 		if(GetForwardDirection()>0)
@@ -919,6 +920,7 @@ public class General : Demon
 		HORIZONTAL_FORCE = 0.0f;
 		_lastTimeWasHit = 0.0f;
 		_delayedTime_FlashTransportation = 0.0f;
+		_delayedTime_MakeMeFlee = 0.0f;
 		
 		SetDemonPropierties();
 		

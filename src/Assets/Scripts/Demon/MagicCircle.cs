@@ -120,7 +120,7 @@ public class MagicCircle : MonoBehaviour
         _objectToBeScaled1 = _magicStream1;
         _targetScale1 = new Vector3(6.0f, 6.0f, 6.0f);
         _scale1 = true;
-        _targetPos1 = new Vector3(_objectToBeScaled1.localScale.x, _objectToBeScaled1.localScale.y - 2.8f, _objectToBeScaled1.localScale.z);
+        _targetPos1 = new Vector3(_objectToBeScaled1.localPosition.x, _objectToBeScaled1.localPosition.y - 2.8f, _objectToBeScaled1.localPosition.z);
         _move1 = true;
 
         yield return new WaitForSeconds(0.01f);
@@ -128,7 +128,7 @@ public class MagicCircle : MonoBehaviour
         _objectToBeScaled2 = _magicStream2;
         _targetScale2 = new Vector3(5.7f, 5.7f, 5.7f);
         _scale2 = true;
-        _targetPos2 = new Vector3(_objectToBeScaled2.localScale.x, _objectToBeScaled2.localScale.y - 2.8f, _objectToBeScaled2.localScale.z);
+        _targetPos2 = new Vector3(_objectToBeScaled2.localPosition.x, _objectToBeScaled2.localPosition.y - 2.8f, _objectToBeScaled2.localPosition.z);
         _move2 = true;
 
         yield return new WaitForSeconds(0.1f);

@@ -517,6 +517,7 @@ public class SinglePieceManager : MonoBehaviour
         }
 
         _lastSPI = go_01.GetComponent<StagePieceInfo>();
+        _lastSPI.IS_FREE = false;
 
     }
 
@@ -1185,7 +1186,7 @@ public class SinglePieceManager : MonoBehaviour
         foreach (GameObject pieceGO in _singlePieceList)
         {
             StagePieceInfo spi = pieceGO.GetComponent<StagePieceInfo>();
-            GameObject go_03 = Instantiate(DebuggingText, spi.MY_TRANSFORM.position + Vector3.up * 10, Quaternion.Euler(90, spi.MY_TRANSFORM.rotation.y, 0)) as GameObject;
+            GameObject go_03 = Instantiate(DebuggingText, spi.MY_TRANSFORM.position + Vector3.up * 10, Quaternion.Euler(90, spi.MY_TRANSFORM.eulerAngles.y, 0)) as GameObject;
             TextMesh text = go_03.GetComponent<TextMesh>();
             text.text = "*" + spi.MY_TRANSFORM.position;
             if (spi.POST_PIECE)

@@ -214,7 +214,7 @@ public class ObstacleCollision : MonoBehaviour
 			
 			if(hit.tag == "Enemy")
 			{
-				hit.SendMessage("HitBYBullet",val,SendMessageOptions.DontRequireReceiver);
+				hit.SendMessage("HitBYBullet",_value,SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
@@ -249,6 +249,10 @@ public class ObstacleCollision : MonoBehaviour
 
     public void DoMultiExplosion(int id)
     {
+        if (_multiExplosionsJob != null)
+        {
+            _multiExplosionsJob.kill();
+        }
         _multiExplosionsJob = Job.make(DestroyAllParts(id), true);
         _multiExplosionsJob.jobComplete += (bool wasKilled) =>
         {

@@ -249,7 +249,8 @@ public class BuidlingPieceManager : MonoBehaviour
 				_preDefinedPieceStack.Push(pieceID);
 			break;
 		case 1:
-			pieceID = 2;
+			if(pieceID != 1)
+				pieceID = 2;
 			extraFactorZ = 1f;
 			rotation = _lastSPI.MY_TRANSFORM.rotation;
 			break;

@@ -319,7 +319,7 @@ public class Soldier : Demon
         if(MY_TRANSFORM.position.y < TARGET_TRANSFORM.position.y+4.0f){
             CURRENT_FLY_FORCE = Mathf.Lerp(CURRENT_FLY_FORCE, MAX_FLY_FORCE, 2f * Time.deltaTime);
         }else if(MY_TRANSFORM.position.y > TARGET_TRANSFORM.position.y+5.0f){
-            CURRENT_FLY_FORCE = CURRENT_FLY_FORCE * -1f;
+            CURRENT_FLY_FORCE = Mathf.Lerp(CURRENT_FLY_FORCE, MAX_FLY_FORCE * -1f, 2f * Time.deltaTime);
         }else{
             CURRENT_FLY_FORCE = 0;
         }
@@ -419,7 +419,7 @@ public class Soldier : Demon
         if(MY_TRANSFORM.position.y < TARGET_TRANSFORM.position.y+4.0f){
             CURRENT_FLY_FORCE = Mathf.Lerp(CURRENT_FLY_FORCE, MAX_FLY_FORCE, 2f * Time.deltaTime);
         }else if(MY_TRANSFORM.position.y > TARGET_TRANSFORM.position.y+5.0f){
-            CURRENT_FLY_FORCE = CURRENT_FLY_FORCE * -1f;
+            CURRENT_FLY_FORCE = Mathf.Lerp(CURRENT_FLY_FORCE, MAX_FLY_FORCE * -1f, 2f * Time.deltaTime);
         }else{
             CURRENT_FLY_FORCE = 0;
         }

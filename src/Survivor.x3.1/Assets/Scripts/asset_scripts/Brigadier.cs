@@ -16,6 +16,7 @@ public class Brigadier : Demon {
 	private float _SwapBackwardForwardRate = 3f;
 	private float _SwapBackwardForwardValue = 1f;
 	private bool _isLaunchingAttack = false;
+	private bool _isFiringShockWave = false;
 	
 	private AnimationState _attackAnim;
 
@@ -82,6 +83,7 @@ public class Brigadier : Demon {
 				_delayedTime_ShockWave += 3;
 			}
 			
+			_isFiringShockWave = IsInvoking("FireShockWave");
 			if (IsInvoking("FireShockWave")) {
 				CancelInvoke("FireShockWave");
 			}
@@ -99,7 +101,7 @@ public class Brigadier : Demon {
 				MY_ANIMATION[Attack2Anim.name].speed = 1;
 			}	
 			
-			if (_attackAnim != null && MY_ANIMATION.IsPlaying(_attackAnim.name)) {
+			if (_isFiringShockWave && _attackAnim != null && MY_ANIMATION.IsPlaying(_attackAnim.name)) {
 				InvokeRepeating("FireShockWave", 0, _secondaryWeapon.FIRE_RATE);
 				_lastAttackTime = Time.time;
 			}
