@@ -52,6 +52,9 @@ public class RunTests : GhulTest
         Assert.Equal(GameplayManager.MainGameState.MainMenu, Game.MAIN_GAME_STATE);
         Assert.True(Shows("Play"));
         Assert.False(Player.Instance.gameObject.activeSelf);
+
+        Tap(OnScreen("Play"));
+        Assert.DoesNotContain(SinglePieceManager.Instance.GetSinglePieceList(), p => p.GetComponent<StagePieceInfo>().IS_FREE);
         Assert.Empty(Debug.Errors);
     }
 
@@ -125,14 +128,20 @@ public class RunTests : GhulTest
         Assert.Empty(Debug.Errors);
     }
 
-    [Fact]
-    public void ABrigadiersShockWaveOnThePlayerTwirlsTheCameraForFiveSeconds()
+    static Brigadier BrigadierAtTheRider()
     {
-        Play();
         var brigadier = ((GameObject)Object.Instantiate(Resources.Load("_Demons/Brigadier/1"))).GetComponent<Brigadier>();
         brigadier.TARGET_TRANSFORM = Rider;
         brigadier.MY_TEXTURE = (Texture2D)GhulResourcesManager.Instance.ASSET_BUNDLE.Load("Brigadier0");
         Frames(1);
+        return brigadier;
+    }
+
+    [Fact]
+    public void ABrigadiersShockWaveOnThePlayerTwirlsTheCameraForFiveSeconds()
+    {
+        Play();
+        var brigadier = BrigadierAtTheRider();
         brigadier.transform.Find("Body/SecondaryWeapon").GetComponent<Weapon>().Launch();
         Assert.Equal("1 bullets touched Player", Program.Hit("Player"));
         var overlay = Camera.main.GetComponent<ScreenOverlay>();
@@ -140,6 +149,28 @@ public class RunTests : GhulTest
         Assert.True(overlay.enabled && twirl.enabled);
         Frames(310);
         Assert.False(overlay.enabled || twirl.enabled);
+
+        CameraManager.Instance.SetDemonicEffect("bri001");
+        Frames(180);
+        CameraManager.Instance.SetDemonicEffect("greenGas001");
+        Frames(180);
+        Assert.True(overlay.enabled && twirl.enabled);
+    }
+
+    // Its first attack is the primary one, which fires no shock wave.
+    [Fact]
+    public void ABrigadierPausedInItsPrimaryAttackFiresNoShockWaveAfterThePause()
+    {
+        Play();
+        var brigadier = BrigadierAtTheRider().transform;
+        brigadier.position = Rider.position + Rider.forward * 30f + Vector3.up * 3f;
+        brigadier.rotation = Quaternion.LookRotation(-Rider.forward);
+        Frames(10);
+        Assert.Equal(Demon.DemonStatus.Attack, brigadier.GetComponent<Brigadier>().MY_STATUS);
+        Tap(OnScreen("Pause"));
+        Tap(OnScreen("Resume"));
+        Frames(100);
+        Assert.DoesNotContain(Object.FindObjectsOfType(typeof(WeaponBullet)), b => ((WeaponBullet)b).name == "BrigadierShockWave(Clone)");
     }
 
     [Fact]
@@ -174,6 +205,11 @@ public class RunTests : GhulTest
         Tap(offer);
         Assert.True(VirtualCurrencyManager.Instance.CELESTS_VALUE < left);
         Assert.Equal(GameplayManager.MainGameState.RunGame, Game.MAIN_GAME_STATE);
+
+        Frames(120);
+        ShopManager.Instance.ShowQuickWeaponOfferLevel3();
+        Frames(300);
+        Assert.Equal(2, UIToolkit.Visible().OfType<UIButton>().Count(b => b.filename == UIDictionary.Instance._offerBtnNStr));
     }
 
     [Fact]
@@ -245,6 +281,22 @@ public class RunTests : GhulTest
         Assert.Same(PowerUpManager.Instance.GetPowerUpRecyclers()[1].NEXT_FREE, item);
     }
 
+    // The super blast takes three hits and breaks on the fourth, however many came before it.
+    [Fact]
+    public void ThePowerUpBreaksAfterItsCreditOfHits()
+    {
+        Play();
+        Assert.True(RideUntil(() => Host.FindWithTag("Obstacle").Length > 0, 1200));
+        var obstacle = Host.FindWithTag("Obstacle")[0].GetComponent<ObstacleCollision>();
+        for (int i = 0; i < 4; i++) Player.Instance.CollidedWithSolide(0, obstacle);
+        PowerUpManager.Instance.GetPowerUpRecyclers()[1].NEXT_FREE.transform.position = Rider.position;
+        Program.Trigger("PowerUp");
+        for (int i = 0; i < 3; i++) Player.Instance.CollidedWithSolide(0, obstacle);
+        Assert.True(Player.Instance.IS_SUPER_BLAST);
+        Player.Instance.CollidedWithSolide(0, obstacle);
+        Assert.False(Player.Instance.IS_SUPER_BLAST);
+    }
+
     [Fact]
     public void TheAnimationCameraLooksAtTheGeneral()
     {
@@ -255,5 +307,52 @@ public class RunTests : GhulTest
         AnimationCameraManager.Instance.MoveAndLookAtTarge(new Vector3(0f, 3f, 3f), general);
         Frames(600);
         Assert.InRange(Vector3.Angle(camera.forward, general - camera.position), 0f, 2f);
+
+        AnimationCameraManager.Instance.StopAnimation();
+        camera.position = Rider.position;
+        AnimationCameraManager.Instance.MoveToTarge(Rider.position + Rider.forward * 200f);
+        Frames(1);
+        AnimationCameraManager.Instance.StopAnimation();
+        var near = camera.position + Vector3.up * 2f;
+        AnimationCameraManager.Instance.MoveToTarge(near);
+        Frames(60);
+        Assert.InRange(Vector3.Distance(camera.position, near), 0f, 1f);
+        Assert.Empty(Debug.Errors);
+    }
+
+    static int EngineDots() { return UIToolkit.Visible().Count(o => o is UISprite s && s.filename == UIDictionary.Instance._engineDotStr); }
+
+    [Fact]
+    public void TheEngineBarFillsAsTheRiderRidesAndStaysFullPastAPause()
+    {
+        Play();
+        Frames(200);
+        Assert.Equal(15, EngineDots());
+        ControlManager.Instance.ChargeEnginePuls(1f);
+        Tap(OnScreen("Pause"));
+        Tap(OnScreen("Resume"));
+        Assert.Equal(15, EngineDots());
+        Assert.Empty(Debug.Errors);
+    }
+
+    class TapCounter : MonoBehaviour { public int Taps; void Count() { Taps++; } }
+
+    // As in the General's entrance: "Tap to skip..." a second after it starts, until the show ends.
+    [Fact]
+    public void OtherInputHandsEveryTapToItsReceiverWhileOnAndNoneAfter()
+    {
+        Play();
+        var receiver = new GameObject("Receiver").AddComponent<TapCounter>();
+        OtherInputManager.Instance.EnableOtherInputAfter(receiver.gameObject, "Count", 0.5f);
+        Frames(31);
+        for (int i = 0; i < 12; i++) Program.Run(new[] { "tap", "480", "320" });
+        Assert.Equal(12, receiver.Taps);
+
+        OtherInputManager.Instance.EnableOtherInputAfter(receiver.gameObject, "Count", 1f);
+        OtherInputManager.Instance.EnableOtherInput(false);
+        Frames(61);
+        Program.Run(new[] { "tap", "480", "320" });
+        Assert.Equal(12, receiver.Taps);
+        Assert.Empty(Debug.Errors);
     }
 }
