@@ -103,8 +103,8 @@ public class TrophiesManager : MonoBehaviour
 			_fontScale = 0.5f;
 		}
 		
-		_color01 = GameplayManager.Instance.HexToRGB(12643384);
-		_color02 = GameplayManager.Instance.HexToRGB(4162216);
+		_color01 = GameplayManager.Instance.HexToRGB(0xC0EC38);
+		_color02 = GameplayManager.Instance.HexToRGB(0x3F82A8);
 	
 		UIText myText = new UIText(TextSheetManager, "prototype", "prototype.png");
 		

@@ -25,11 +25,6 @@ public class BuidlingPieceManager : MonoBehaviour
 	private bool isPreDetermind;
 	private Stack<int> testPieceStack;
 	
-	public BuidlingPieceManager()
-	{
-		
-	}
-	
 	void PredetermindStack()
 	{
 		testPieceStack = new Stack<int>();
@@ -140,7 +135,7 @@ public class BuidlingPieceManager : MonoBehaviour
 				
 		//build the pre piece behind the first piece.		
 		GameObject prePiece = _buildingStageRecyclers[TOPROOF_THEME.THEME_ID, 1].NEXT_FREE;
-		prePiece.transform.position = nextPiece.transform.position + nextPiece.transform.forward * (-100f);
+		prePiece.transform.position = nextPiece.transform.position + nextPiece.transform.forward * -_pieceLength;
 		prePiece.transform.rotation = nextPiece.transform.rotation;
 		_buildingPieceList.Add(prePiece);		
 		

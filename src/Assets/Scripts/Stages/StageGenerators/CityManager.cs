@@ -12,11 +12,6 @@ public class CityManager : MonoBehaviour
 	//التنميق بالمدينة
 	private ObjectRecycler[] _cityRecyclers;
 	
-	public CityManager()
-	{
-		
-	}
-	
 	void Awake()
 	{
 		Instance = this;
