@@ -2373,7 +2373,6 @@ public class Player : Spaceship
     IEnumerator ChangeDirectionAfterHitCoroutine(float val)
     {
         CONTROLABLE_MOVE = false;
-        float fv = CURRENT_F_VELOCITY;
         
         CURRENT_F_VELOCITY = 0;
         CURRENT_H_VELOCITY = 0;

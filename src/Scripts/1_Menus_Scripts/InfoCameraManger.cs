@@ -47,7 +47,6 @@ public class InfoCameraManger : MonoBehaviour {
 				else if (Screen.width > 1024 || Screen.height > 1024)
 				sfTTxt = .5f;
 	
-		Color CBlue=GameplayManager.Instance.HexToRGB(0xC0EC38);
 		UIText TTxtSheet = new UIText(TextSheetManager,"prototype","prototype.png");	
 
 			InfoUI = new List<UIButton>();

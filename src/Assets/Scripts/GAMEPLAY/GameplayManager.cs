@@ -192,16 +192,13 @@ public class GameplayManager : MonoBehaviour
 		MAIN_GAME_STATE = MainGameState.MainMenu;
 		SUB_GAME_STATE = SubGameState.None;
 
-		{
-			CameraManager.Instance.EnableCamera(false);
-			AnimationCameraManager.Instance.EnableCamera(false);
-		}
+		CameraManager.Instance.EnableCamera(false);
+		AnimationCameraManager.Instance.EnableCamera(false);
 		MainMenuCameraManager.Instance.EnableMainMenuCamera(true);
 		MMBGManager.Instance.EnableMMBG(true);
-		{
-			SFXBGMManager.Instance.PlayGameplayBGM(false);
-			SFXBGMManager.Instance.PlayMainMenuBGM(true);
-		}
+
+		SFXBGMManager.Instance.PlayGameplayBGM(false);
+		SFXBGMManager.Instance.PlayMainMenuBGM(true);
 
 		DisplayMainMenuUI(true);
 	}

@@ -1210,8 +1210,8 @@ public class SinglePieceManager : MonoBehaviour
 
             if (monitorTrigger)
             {
-                ((Renderer)monitorTrigger.renderer).enabled = true;
-                ((Renderer)monitorTrigger.renderer).material.color = _color02;
+                monitorTrigger.renderer.enabled = true;
+                monitorTrigger.renderer.material.color = _color02;
             }
         }
 

@@ -44,13 +44,11 @@ public class MoreGamesManager : MonoBehaviour
 		{
 			string spriteNameNormal = "game";
 			if (i < 9) spriteNameNormal += "0";
-			UIButton btn = UIButton.create(MoreGameSheet_SheetManager, spriteNameNormal + (i + 1) + ".png", spriteNameNormal + (i + 1) + ".png", 0, 0) as UIButton;
+			UIButton btn = UIButton.create(MoreGameSheet_SheetManager, spriteNameNormal + (i + 1) + ".png", spriteNameNormal + (i + 1) + ".png", 0, 0);
 			int x = i;
 			btn.onTouchUpInside += (sender) => { FlurryAnalytics.Instance().LogEvent("MoreGames"); Application.OpenURL(gamesLinks[x]); };
 			MoreGame_ScrollableUI.addChild(btn);
 		}
-		MoreGame_ScrollableUI.endUpdates();
-		
 		MoreGame_ScrollableUI.endUpdates();
 		
 		float textScale = 0.4f;
