@@ -358,9 +358,9 @@ public class Demon : MonoBehaviour
     /// </summary>
     protected float GetTargetForwardDirection()
     {
-        Vector3 directionToHistory = (MY_TRANSFORM.position - TARGET_TRANSFORM.position).normalized;
+        Vector3 directionFromTarget = (MY_TRANSFORM.position - TARGET_TRANSFORM.position).normalized;
 
-        float direction = Vector3.Dot(directionToHistory, TARGET_TRANSFORM.forward);
+        float direction = Vector3.Dot(directionFromTarget, TARGET_TRANSFORM.forward);
 
         return direction;
     }
@@ -372,9 +372,9 @@ public class Demon : MonoBehaviour
     /// </summary>
     protected float GetTargetSideDirection()
     {
-        Vector3 directionToHistory = (MY_TRANSFORM.position - TARGET_TRANSFORM.position).normalized;
+        Vector3 directionFromTarget = (MY_TRANSFORM.position - TARGET_TRANSFORM.position).normalized;
 
-        float direction = Vector3.Dot(directionToHistory, TARGET_TRANSFORM.right);
+        float direction = Vector3.Dot(directionFromTarget, TARGET_TRANSFORM.right);
 
         return direction;
     }

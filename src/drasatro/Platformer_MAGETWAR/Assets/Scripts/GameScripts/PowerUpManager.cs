@@ -17,15 +17,15 @@ public class PowerUpManager : MonoBehaviour {
     /* INITIALIZATION */
     public void Initialization() {
         _powerUpRecyclers = new ObjectRecycler[6];
-        Texture2D buildingTex = GhulResourcesManager.Instance.ASSET_BUNDLE.Load("items") as Texture2D;
+        Texture2D itemsTex = GhulResourcesManager.Instance.ASSET_BUNDLE.Load("items") as Texture2D;
         Texture2D characterTex = GhulResourcesManager.Instance.ASSET_BUNDLE.Load("Player_Fighter") as Texture2D;
 
         GameObject _tempObject = Resources.Load("_PowerUpItem/0") as GameObject;
-        _tempObject.transform.GetChild(0).renderer.material.SetTexture("_MainTex", buildingTex);
+        _tempObject.transform.GetChild(0).renderer.material.SetTexture("_MainTex", itemsTex);
         _powerUpRecyclers[0] = new ObjectRecycler(_tempObject,1);
 
         _tempObject = Resources.Load("_PowerUpItem/1") as GameObject;
-        _tempObject.transform.GetChild(0).renderer.material.SetTexture("_MainTex", buildingTex);
+        _tempObject.transform.GetChild(0).renderer.material.SetTexture("_MainTex", itemsTex);
         _powerUpRecyclers[1] = new ObjectRecycler(_tempObject,1);
 
         _tempObject = Resources.Load("_PowerUpItem/2") as GameObject;
@@ -33,7 +33,7 @@ public class PowerUpManager : MonoBehaviour {
         _powerUpRecyclers[2] = new ObjectRecycler(_tempObject,1); 
 
         _tempObject = Resources.Load("_PowerUpItem/3") as GameObject;
-        _tempObject.transform.GetChild(0).renderer.material.SetTexture("_MainTex", buildingTex);
+        _tempObject.transform.GetChild(0).renderer.material.SetTexture("_MainTex", itemsTex);
         _powerUpRecyclers[3] = new ObjectRecycler(_tempObject,1);
                                                                          
         _tempObject = Resources.Load("_PowerUpItem/4") as GameObject;
