@@ -170,7 +170,7 @@ public class RunTests : GhulTest
         Tap(OnScreen("Pause"));
         Tap(OnScreen("Resume"));
         Frames(100);
-        Assert.DoesNotContain(Object.FindObjectsOfType(typeof(WeaponBullet)), b => ((WeaponBullet)b).name == "BrigadierShockWave(Clone)");
+        Assert.DoesNotContain(Object.FindObjectsOfType(typeof(WeaponBullet)), b => b.name == "BrigadierShockWave(Clone)");
     }
 
     [Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class FirstScriptsTests : GhulTest
+public class StartupTests : GhulTest
 {
     [Fact]
     public void IntroPlaysAtDoubleSpeedThenShowsGreenGhulAtNormalSpeed()

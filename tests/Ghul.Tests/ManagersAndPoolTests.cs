@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class PluginsAndPoolsTests : GhulTest
+public class ManagersAndPoolTests : GhulTest
 {
     [Fact]
     public void FpsCounterShowsItsFigureAndColour()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The game's jobs through the example's scene, from the start to the main menu and its screens.
+// The game through the example's scene, from the start to the main menu and its screens.
 public class MenuTests : GhulTest
 {
     [Fact]
