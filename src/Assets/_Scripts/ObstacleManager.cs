@@ -469,9 +469,9 @@ public class ObstacleManager : MonoBehaviour
         RecycleObstacle(obstacleRagHolder, this._singleObstacleRagRecyclers, themeId);
     }
 
-    public void RecycleSingleSpecialObstacle(Transform obstacleRagHolder, int themeId)
+    public void RecycleSingleSpecialObstacle(Transform obstacleSpecialHolder, int themeId)
     {
-        RecycleObstacle(obstacleRagHolder, this._singleObstacleSpecialRecyclers, themeId);
+        RecycleObstacle(obstacleSpecialHolder, this._singleObstacleSpecialRecyclers, themeId);
     }
 
     // Double pieces - methods used to handle the one collider two meshes obstacles
