@@ -106,7 +106,7 @@ namespace UnityEngine
             if (b.enabledNotified) { b.enabledNotified = false; Call(b, "OnDisable"); }
         }
 
-        internal static void ActiveChanged(GameObject go, bool was)
+        internal static void ActiveChanged(GameObject go)
         {
             if (go.isAsset || loading) return;
             var list = Hierarchy(go).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
@@ -215,7 +215,6 @@ namespace UnityEngine
             if (o is Transform) return;
             if (o is GameObject go)
             {
-                bool was = go.activeInHierarchy;
                 foreach (var g in Hierarchy(go).ToList())
                     foreach (var b in g.components.OfType<MonoBehaviour>().ToList()) Sleep(b);
                 foreach (var g in Hierarchy(go).ToList())

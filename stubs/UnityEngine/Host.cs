@@ -43,13 +43,11 @@ namespace UnityEngine
             Input.fingers.RemoveAll(f => f.id == finger);
             Input.fingers.Add(new Input.Finger { id = finger, pos = p, last = p, isNew = true });
         }
-        public static void TouchMove(int finger, float x, float y) { foreach (var f in Input.fingers) if (f.id == finger) f.pos = new Vector2(x, Screen.height - y); }
         public static void TouchUp(int finger) { foreach (var f in Input.fingers) if (f.id == finger) f.lifted = true; }
 
-        // A contact between two objects: each gets OnTriggerEnter (or OnTriggerExit) with the other's collider. As in
-        // Unity, the scripts not started yet start before it.
+        // A contact between two objects: each gets OnTriggerEnter with the other's collider. As in Unity, the scripts
+        // not started yet start before it.
         public static void SendTrigger(GameObject a, GameObject b) { Contact(a, b, "OnTriggerEnter"); }
-        public static void SendTriggerExit(GameObject a, GameObject b) { Contact(a, b, "OnTriggerExit"); }
         static void Contact(GameObject a, GameObject b, string message)
         {
             Engine.Starts();

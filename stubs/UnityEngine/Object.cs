@@ -1,17 +1,15 @@
 // Engine stand-in: Unity's Object, GameObject and Component. A destroyed object equals null; Instantiate copies a whole
 // hierarchy with its components and their (serialized) field values; missing art answers lookups with blank parts.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-    public enum Space { World = 0, Self = 1 }
+    public enum Space { Self = 1 }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 
     public partial class Object
     {
@@ -40,8 +38,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (obj) Engine.ScheduleDestroy(obj, Time.time + t); }
-        public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object obj) { }
 
         public static T FindObjectOfType<T>() where T : Object { foreach (var o in FindObjectsOfType(typeof(T))) return (T)o; return null; }
         public static Object[] FindObjectsOfType(Type type) { return Engine.FindSceneObjects(type); }
@@ -57,9 +53,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Engine.BuildingAsset) { }
-        public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -70,7 +64,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return _transform; } }
-        public GameObject gameObject { get { return this; } }
 
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy
@@ -87,24 +80,20 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (activeSelfFlag == value) return;
-            bool was = activeInHierarchy;
             activeSelfFlag = value;
-            Engine.ActiveChanged(this, was);
+            Engine.ActiveChanged(this);
         }
 
         public void SetActiveRecursively(bool state)
         {
-            bool was = activeInHierarchy;
             SetFlagRecursively(_transform, state);
-            Engine.ActiveChanged(this, was);
+            Engine.ActiveChanged(this);
         }
         static void SetFlagRecursively(Transform t, bool state)
         {
             t.gameObject.activeSelfFlag = state;
             foreach (var c in t.children.ToArray()) SetFlagRecursively(c, state);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -121,11 +110,6 @@ namespace UnityEngine
         {
             foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return Engine.IsBlankPart(type) && !destroyed ? AddComponent(type) : null;
-        }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (c.GetType().Name == type && !c.destroyed) return c;
-            return null;
         }
         public T GetComponentInChildren<T>() where T : class
         {
@@ -145,12 +129,6 @@ namespace UnityEngine
             foreach (var c in t.gameObject.components) if (c is T tc && !c.destroyed) list.Add(tc);
             foreach (var child in t.children) Collect(child, includeInactive, list);
         }
-        public T[] GetComponents<T>() where T : class
-        {
-            var list = new List<T>();
-            foreach (var c in components) if (c is T tc && !c.destroyed) list.Add(tc);
-            return list.ToArray();
-        }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -160,9 +138,6 @@ namespace UnityEngine
             if (!Engine.Deliver(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
         {
             bool any = false;
@@ -190,20 +165,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : class { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
         public T GetComponentInChildren<T>() where T : class { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return go.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T[] GetComponents<T>() where T : class { return go.GetComponents<T>(); }
         public bool CompareTag(string t) { return go.tag == t; }
 
         public void SendMessage(string methodName) { go.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
         public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object value) { go.BroadcastMessage(methodName, value); }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { go.BroadcastMessage(methodName, value, options); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, null, options); }
 
         public Renderer renderer { get { return go.renderer; } }
         public AudioSource audio { get { return go.audio; } }

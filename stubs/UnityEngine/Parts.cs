@@ -1,10 +1,8 @@
 // Engine stand-in: Unity's rendering, audio, animation and physics parts. Unity's work is not rebuilt here: each keeps
 // what the scripts set on it and reads back (DESIGN.md). There is no collision detection.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -16,7 +14,6 @@ namespace UnityEngine
     public partial class Texture : Object
     {
         public int width = 64, height = 64;
-        public WrapMode wrapMode;
     }
     public partial class Texture2D : Texture
     {
@@ -39,10 +36,8 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color value) { props[propertyName] = value; }
         public Color GetColor(string propertyName) { return props.ContainsKey(propertyName) ? Get<Color>(propertyName) : Color.white; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { props[propertyName + "_Offset"] = offset; }
-        public Vector2 GetTextureOffset(string propertyName) { return Get<Vector2>(propertyName + "_Offset"); }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
     }
 
     // A model's renderer; blank art gives it four material slots.
@@ -53,10 +48,7 @@ namespace UnityEngine
         public bool enabled = true;
         public bool castShadows, receiveShadows;
         public Material material { get { return _materials[0]; } set { _materials[0] = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] materials { get { return _materials; } set { _materials = value; } }
-        public Material[] sharedMaterials { get { return _materials; } set { _materials = value; } }
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
         internal override void CopyTo(Component clone, Func<object, object> remap)
         {
@@ -66,16 +58,12 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
     public partial class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
-        public bool orthographic;
+        public float fieldOfView = 60f, farClipPlane = 1000f;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = Color.black;
-        public int cullingMask = -1;
-        public Rect rect = new Rect(0, 0, 1, 1);
 
         // The enabled camera tagged "MainCamera" on an active object.
         public static Camera main
@@ -93,46 +81,37 @@ namespace UnityEngine
     public partial class AudioClip : Object
     {
         public float length;
-        public AudioClip() { }
         public AudioClip(string name, float length) { this.name = name; this.length = length; }
     }
 
     public partial class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool mute, loop, playOnAwake;
+        public float volume = 1f;
+        public bool mute, loop;
         internal bool playing;
         internal float startedAt;
-        public AudioClip lastOneShot;
         // Plays for its clip's length of game time, or until stopped when it loops.
         public bool isPlaying { get { return playing && clip != null && (loop || Time.time - startedAt < clip.length); } }
         public void Play() { playing = clip != null; startedAt = Time.time; }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
-        public void PlayOneShot(AudioClip clip) { lastOneShot = clip; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; }
+        public void PlayOneShot(AudioClip clip) { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
     }
 
     public static partial class AudioListener
     {
         public static float volume = 1f;
-        public static bool pause;
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum AnimationBlendMode { Blend = 0 }
+    public enum PlayMode { StopSameLayer = 0 }
 
     public sealed partial class AnimationEvent
     {
         public string functionName, stringParameter;
         public float time, floatParameter;
-        public int intParameter;
-        public Object objectReferenceParameter;
     }
 
     public partial class AnimationClip : Object
@@ -140,7 +119,6 @@ namespace UnityEngine
         internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
         float _length;
         public WrapMode wrapMode;
-        public AnimationClip() { }
         public AnimationClip(string name, float length) { this.name = name; _length = length; }
         public float length { get { return _length; } }
         public void AddEvent(AnimationEvent evt) { events.Add(evt); }
@@ -150,17 +128,16 @@ namespace UnityEngine
     {
         public string name;
         public AnimationClip clip;
-        public float speed = 1f, time, weight;
+        public float speed = 1f, time;
         public bool enabled;
         public int layer;
         public WrapMode wrapMode;
         public AnimationBlendMode blendMode;
         public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
     }
 
     // Keeps clips by name; the playing clip's time advances with game time and fires its events.
-    public partial class Animation : Behaviour, IEnumerable
+    public partial class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
         public AnimationClip clip;
@@ -178,30 +155,18 @@ namespace UnityEngine
             }
         }
         public void AddClip(AnimationClip clip, string newName) { var s = this[newName]; s.clip = clip; s.wrapMode = clip.wrapMode; }
-        public AnimationClip GetClip(string name) { return this[name].clip; }
-        public int GetClipCount() { return states.Count; }
 
-        public bool Play() { return clip != null ? Play(clip.name) : playing != null && Play(playing.name); }
         public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
         public bool Play(string animation, PlayMode mode)
         {
             playing = this[animation];
-            playing.time = 0f; playing.enabled = true; playing.weight = 1f;
+            playing.time = 0f; playing.enabled = true;
             return true;
         }
         public void CrossFade(string animation) { if (playing == null || playing.name != animation || !playing.enabled) Play(animation); }
         public void CrossFade(string animation, float fadeLength) { CrossFade(animation); }
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) { CrossFade(animation); }
-        public void Blend(string animation) { this[animation].enabled = true; }
-        public void Blend(string animation, float targetWeight, float fadeLength) { this[animation].enabled = true; }
-        public AnimationState PlayQueued(string animation) { Play(animation); return playing; }
-        public void Stop() { if (playing != null) playing.enabled = false; playing = null; }
-        public void Stop(string name) { if (playing != null && playing.name == name) Stop(); }
-        public void Rewind() { if (playing != null) playing.time = 0f; }
-        public void Sample() { }
         public bool isPlaying { get { return playing != null && playing.enabled; } }
         public bool IsPlaying(string name) { return isPlaying && playing.name == name; }
-        public IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
 
         internal override void CopyTo(Component clone, Func<object, object> remap)
         {
@@ -235,42 +200,34 @@ namespace UnityEngine
 
     public partial class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity;
-        public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool isKinematic, useGravity = true, detectCollisions = true, freezeRotation;
+        public Vector3 velocity;
+        public float mass = 1f;
+        public bool isKinematic;
         internal bool sleeping;
         public void AddForce(Vector3 force) { if (!isKinematic) velocity += force / mass; }
-        public void AddForce(Vector3 force, ForceMode mode) { AddForce(force); }
         public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force); }
         public void AddExplosionForce(float force, Vector3 position, float radius) { AddExplosionForce(force, position, radius, 0f); }
         public void AddExplosionForce(float force, Vector3 position, float radius, float upwards)
         {
             var d = transform.position - position;
             if (d.magnitude <= radius) AddForce((d.normalized + Vector3.up * upwards) * force * (1f - d.magnitude / Mathf.Max(radius, 0.0001f)));
         }
-        public void AddTorque(Vector3 torque) { if (!isKinematic) angularVelocity += torque / mass; }
         public void Sleep() { sleeping = true; }
         public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() { return sleeping; }
     }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 
     public partial class Collider : Component
     {
-        public bool enabled = true, isTrigger;
-        public Rigidbody attachedRigidbody { get { return gameObject.GetComponents<Rigidbody>().FirstOrDefault(); } }
+        public bool enabled = true;
     }
-    public partial class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
-    public partial class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
 
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum CollisionFlags { None = 0, Below = 4 }
 
     // Moves its transform by the motion it is given; only the host's flat ground is in its way: the motion stops
     // where the controller's bottom would go below it.
     public partial class CharacterController : Collider
     {
-        public float height = 2f, radius = 0.5f, slopeLimit = 45f, stepOffset = 0.3f;
+        public float height = 2f;
         public Vector3 center, velocity;
         public bool isGrounded;
         public CollisionFlags Move(Vector3 motion)
@@ -283,21 +240,16 @@ namespace UnityEngine
             transform.position = position;
             return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return false; }
     }
 
     public partial class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
-        public float characterSize = 1f;
-        public int fontSize;
     }
 
     public static partial class Physics
     {
         // There is no collision detection to tell what to ignore.
-        public static void IgnoreCollision(Collider a, Collider b) { }
         public static void IgnoreCollision(Collider a, Collider b, bool ignore) { }
         public static void IgnoreLayerCollision(int a, int b) { }
         public static void IgnoreLayerCollision(int a, int b, bool ignore) { }
@@ -308,6 +260,5 @@ namespace UnityEngine
             return Engine.roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Collider>())
                 .Where(c => c.enabled && Vector3.Distance(c.transform.position, position) <= radius).ToArray();
         }
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return OverlapSphere(position, radius); }
     }
 }

@@ -52,8 +52,6 @@ namespace UnityEngine
             return Load(path);
         }
 
-        public static void UnloadUnusedAssets() { }
-
         // A new scene loads its prefabs anew: what the last one's scripts changed on them is gone, as at a new start.
         internal static void Reset() { cache.Clear(); }
 
@@ -128,10 +126,8 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
         public static AssetBundle CreateFromFile(string path) { return new AssetBundle { name = Path.GetFileNameWithoutExtension(path) }; }
-        public Object mainAsset { get { return null; } }
         // The bundle holds the game's textures, all of them blank here.
         public Object Load(string name) { if (!loaded.TryGetValue(name, out var t)) loaded[name] = t = new Texture2D(name); return t; }
         public Object Load(string name, Type type) { return Load(name); }
-        public void Unload(bool unloadAllLoadedObjects) { loaded.Clear(); }
     }
 }

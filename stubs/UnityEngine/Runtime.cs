@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static partial class Time
     {
-        public static float time, deltaTime, realtimeSinceStartup, timeSinceLevelLoad;
+        public static float time, deltaTime, realtimeSinceStartup;
         public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
         public static int frameCount;
@@ -20,25 +20,23 @@ namespace UnityEngine
             frameCount++;
             deltaTime = dt * timeScale;
             time += deltaTime;
-            timeSinceLevelLoad = time;
             realtimeSinceStartup += dt;
         }
-        internal static void Reset() { time = deltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f; timeScale = 1f; frameCount = 0; }
+        internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0f; timeScale = 1f; frameCount = 0; }
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 
     public partial struct Touch
     {
-        public int fingerId, tapCount;
+        public int fingerId;
         public Vector2 position, deltaPosition;
-        public float deltaTime;
         public TouchPhase phase;
     }
 
     public static partial class Input
     {
-        internal class Finger { public int id; public Vector2 pos, last; public bool down, lifted, isNew; }
+        internal class Finger { public int id; public Vector2 pos, last; public bool lifted, isNew; }
         internal static readonly List<Finger> fingers = new List<Finger>();
         static Touch[] _touches = new Touch[0];
 
@@ -46,7 +44,6 @@ namespace UnityEngine
         public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
         public static int touchCount { get { return _touches.Length; } }
         public static Touch GetTouch(int index) { return _touches[index]; }
-        public static bool multiTouchEnabled = true;
 
         // Turns the host's fingers into this frame's touches: Began, Moved or Stationary, then one frame Ended.
         internal static void Advance()
@@ -55,7 +52,7 @@ namespace UnityEngine
             foreach (var f in fingers.ToArray())
             {
                 var phase = f.isNew ? TouchPhase.Began : f.lifted ? TouchPhase.Ended : f.pos != f.last ? TouchPhase.Moved : TouchPhase.Stationary;
-                list.Add(new Touch { fingerId = f.id, position = f.pos, deltaPosition = f.isNew ? Vector2.zero : f.pos - f.last, deltaTime = Time.deltaTime, phase = phase, tapCount = 1 });
+                list.Add(new Touch { fingerId = f.id, position = f.pos, deltaPosition = f.isNew ? Vector2.zero : f.pos - f.last, phase = phase });
                 f.isNew = false; f.last = f.pos;
                 if (f.lifted) fingers.Remove(f);
             }
@@ -67,7 +64,6 @@ namespace UnityEngine
     public static partial class Screen
     {
         public static int width = 960, height = 640;
-        public static float dpi = 326f;
     }
 
     public static partial class Debug
@@ -75,27 +71,15 @@ namespace UnityEngine
         public static Action<string> Output = Console.WriteLine;
         public static readonly List<string> Errors = new List<string>();
         public static void Log(object message) { Output(message == null ? "Null" : message.ToString()); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Log(message); }
         public static void LogError(object message) { Errors.Add(message + ""); Log(message); }
         public static void LogException(Exception e) { LogError(e.ToString()); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
     }
-
-    public enum RuntimePlatform { OSXEditor = 0, IPhonePlayer = 8, Android = 11 }
 
     public static partial class Application
     {
-        public static RuntimePlatform platform = RuntimePlatform.IPhonePlayer;
         public static string dataPath = AppContext.BaseDirectory;
-        public static string persistentDataPath = AppContext.BaseDirectory;
-        public static int targetFrameRate = 60;
-        public static bool isPlaying = true;
         // There is no browser here: the address is printed.
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-        public static void Quit() { }
     }
 
     public static partial class PlayerPrefs
@@ -127,15 +111,7 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out var v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
-        public static void SetFloat(string key, float value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
-        public static void SetString(string key, string value) { Values[key] = value.Replace("\n", " "); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save()
         {
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Path)));
@@ -143,19 +119,14 @@ namespace UnityEngine
         }
     }
 
-    public partial class GUIStyle { public int fontSize; public Color textColor = Color.white; }
-
     // Remembers what OnGUI drew in the last frame.
     public static partial class GUI
     {
         public static Color color = Color.white;
-        public static int depth;
         internal static List<string> drawing = new List<string>();
         internal static void BeginFrame() { drawing = new List<string>(); }
         static string R(Rect r) { return string.Format(CultureInfo.InvariantCulture, "{0:0},{1:0} {2:0}x{3:0}", r.x, r.y, r.width, r.height); }
         public static void DrawTexture(Rect position, Texture image) { drawing.Add("texture " + (image == null ? "none" : image.name) + " at " + R(position)); }
         public static void Label(Rect position, string text) { if (text != "") drawing.Add("label \"" + text + "\" at " + R(position) + " color " + color); }
-        public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
-        public static bool Button(Rect position, string text) { drawing.Add("button \"" + text + "\" at " + R(position)); return false; }
     }
 }
