@@ -47,13 +47,12 @@ namespace UnityEngine
 
         // A contact between two objects: each gets OnTriggerEnter with the other's collider. As in Unity, the scripts
         // not started yet start before it.
-        public static void SendTrigger(GameObject a, GameObject b) { Contact(a, b, "OnTriggerEnter"); }
-        static void Contact(GameObject a, GameObject b, string message)
+        public static void SendTrigger(GameObject a, GameObject b)
         {
             Engine.Starts();
             Collider ca = a.collider, cb = b.collider;
-            a.SendMessage(message, cb, SendMessageOptions.DontRequireReceiver);
-            b.SendMessage(message, ca, SendMessageOptions.DontRequireReceiver);
+            a.SendMessage("OnTriggerEnter", cb, SendMessageOptions.DontRequireReceiver);
+            b.SendMessage("OnTriggerEnter", ca, SendMessageOptions.DontRequireReceiver);
         }
 
         // The active objects with this tag, in the scene (not prefabs).

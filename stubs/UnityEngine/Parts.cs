@@ -203,7 +203,6 @@ namespace UnityEngine
         public Vector3 velocity;
         public float mass = 1f;
         public bool isKinematic;
-        internal bool sleeping;
         public void AddForce(Vector3 force) { if (!isKinematic) velocity += force / mass; }
         public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force); }
         public void AddExplosionForce(float force, Vector3 position, float radius) { AddExplosionForce(force, position, radius, 0f); }
@@ -212,8 +211,8 @@ namespace UnityEngine
             var d = transform.position - position;
             if (d.magnitude <= radius) AddForce((d.normalized + Vector3.up * upwards) * force * (1f - d.magnitude / Mathf.Max(radius, 0.0001f)));
         }
-        public void Sleep() { sleeping = true; }
-        public void WakeUp() { sleeping = false; }
+        public void Sleep() { }
+        public void WakeUp() { }
     }
 
     public partial class Collider : Component
